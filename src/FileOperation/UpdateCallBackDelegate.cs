@@ -1,0 +1,5 @@
+namespace PDLayer.LibManage.FileOperation
+{
+    public delegate void UpdateCallBack(object sender, UpdateMessage args);
+    public delegate void UpdateCallBackEx(object sender);
+}

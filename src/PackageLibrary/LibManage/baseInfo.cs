@@ -1,0 +1,6 @@
+namespace PDLayer.LibManage
+{
+    public class baseInfo
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace PDLayer.LibManage.UIModel
+{
+    public enum ActionPath
+    {
+        Publish,
+        Unknown,
+        NoPublish,
+    }
+}
