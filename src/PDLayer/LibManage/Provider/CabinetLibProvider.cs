@@ -1362,7 +1362,7 @@ namespace PDLayer.LibManage.Provider
                     isJx = false;
                     break;
                 }
-                List<ModuleInfo> allModules = libFile.ConstData.CabinetConstructionInfo.ModuleInfos
+                var allModules = libFile.ConstData.CabinetConstructionInfo.ModuleInfos
                     .Where(r => r.ModuleGroupInfoArr[0].DataGroupInCabinet == item.ModuleGroupInfoArr[0].DataGroupInCabinet
                     && r.ModuleGroupInfoArr[0].ConnectIndex != item.ModuleGroupInfoArr[0].ConnectIndex).ToList();
 

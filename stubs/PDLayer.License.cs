@@ -1,0 +1,78 @@
+// Stand-in for the maker's PDLayer.License assembly (its zip packaging of library files), which no registry serves.
+// Real zip archives through System.IO.Compression; archives are extracted flat into the target folder.
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+
+namespace PDLayer.License
+{
+    public static class ZipOpreration
+    {
+        public enum ZlpType { Nova = 0 }
+
+        public static bool DecompressFile(string file, string directory, string password = null)
+        {
+            try
+            {
+                return Extract(File.ReadAllBytes(file), directory);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        public static bool DecompressFileBytes(byte[] data, string fileName, string directory, string password)
+        {
+            return Extract(data, directory);
+        }
+
+        /// <summary>Packs the files into one archive, each named by its path below <paramref name="baseDirectory"/>.</summary>
+        public static bool CompressFile(string[] files, string baseDirectory, string outFile, ZlpType type)
+        {
+            try
+            {
+                string root = Path.GetFullPath(baseDirectory).TrimEnd('/', '\\') + "/";
+                if (File.Exists(outFile))
+                {
+                    File.Delete(outFile);
+                }
+                using (var archive = ZipFile.Open(outFile, ZipArchiveMode.Create))
+                {
+                    foreach (var file in files)
+                    {
+                        string full = Path.GetFullPath(file);
+                        string name = full.StartsWith(root) ? full.Substring(root.Length) : Path.GetFileName(full);
+                        archive.CreateEntryFromFile(full, name);
+                    }
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        private static bool Extract(byte[] data, string directory)
+        {
+            try
+            {
+                Directory.CreateDirectory(directory);
+                using (var archive = new ZipArchive(new MemoryStream(data), ZipArchiveMode.Read))
+                {
+                    foreach (var entry in archive.Entries.Where(e => !string.IsNullOrEmpty(e.Name)))
+                    {
+                        entry.ExtractToFile(Path.Combine(directory, entry.Name), true);
+                    }
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+    }
+}
