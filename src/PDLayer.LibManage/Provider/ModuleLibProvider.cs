@@ -409,7 +409,7 @@ namespace PDLayer.LibManage.Provider
 
                         libFile = ModuleUtil.ConvertRegularModuleToIrRegularModule(libFile);
 
-                        ModuleLibInfo moduleLibInfo = _mfileInfo.LibList.Find(c => c.ModuleName.ToUpper() == libFile.Name.ToUpper());
+                        ModuleLibInfo moduleLibInfo = _mfileInfo.LibList?.Find(c => c.ModuleName.ToUpper() == libFile.Name.ToUpper());
                         if (moduleLibInfo != null)
                         {
                             libSameFiles.Add(libFile);
@@ -566,7 +566,7 @@ namespace PDLayer.LibManage.Provider
 
                     libFile = ModuleUtil.ConvertRegularModuleToIrRegularModule(libFile);
 
-                    ModuleLibInfo moduleLibInfo = _mfileInfo.LibList.Find(c => c.ModuleName.ToUpper() == libFile.Name.ToUpper());
+                    ModuleLibInfo moduleLibInfo = _mfileInfo.LibList?.Find(c => c.ModuleName.ToUpper() == libFile.Name.ToUpper());
                     if (moduleLibInfo != null)
                     {
                         libSameFiles.Add(libFile);
@@ -906,7 +906,7 @@ namespace PDLayer.LibManage.Provider
             bool flag = GetLEDModuleInfo(fileSrcPath, ref led);
             if (flag)
             {
-                return SaveLib(led);
+                return SaveLib(led, OverWriteOrSaveAs);
             }
             else
             {
@@ -1011,7 +1011,7 @@ namespace PDLayer.LibManage.Provider
                 return true;
             }
 
-            ModuleLibInfo libInfo = _mfileInfo?.LibList.Find(c => c.ModuleName == ModuleName);
+            ModuleLibInfo libInfo = _mfileInfo?.LibList?.Find(c => c.ModuleName == ModuleName);
             if (libInfo != null && libInfo.ModuleName != removeFile)
             {
                 strError = LangStrResource.ModeBase.GetLangStrEx("灯板名已存在！", "Module_moduleNameExist_Str");
