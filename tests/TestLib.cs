@@ -3,7 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using Nova.DMLayer.Common;
+using Nova.DMLayer.Object.CabinetConstruction;
+using Nova.DMLayer.Object.Helper;
 using Nova.DMLayer.Object.Module;
+using Nova.DMLayer.Object.ScanBoard;
 using PDLayer.LibManage.Provider;
 
 namespace PDLayer.LibManage.Tests
@@ -53,6 +56,84 @@ namespace PDLayer.LibManage.Tests
                 File.Delete(file);
             }
             ModuleLibProvider.LoadFileConfig();
+        }
+
+        /// <summary>An empty cabinet library, loaded.</summary>
+        public static void EmptyCabinets()
+        {
+            EnsureFolders();
+            foreach (var dir in new[] { LibCommon.DefaultCabinetLibpath, LibCommon.CabinetLibByIdPath })
+            {
+                foreach (var file in Directory.GetFiles(dir).Where(f => !f.EndsWith(".xml")))
+                {
+                    File.Delete(file);
+                }
+            }
+            CabinetLibProvider.LoadFileConfig();
+        }
+
+        /// <summary>
+        /// A cabinet of 2x2 modules of 64x32 pixels, 16 scan, two data groups each;
+        /// the modules of a column share a connector.
+        /// </summary>
+        public static ReceiverCard Cabinet(string name, string card = "A8s")
+        {
+            var cabinet = new ReceiverCard { CabinetConfigGuid = FileIdHelper.GenerateFileIDBytes() };
+            cabinet.ConstData.FactoryInfo.Manufacture = "Nova";
+            cabinet.ConstData.CapabilityParam.GrayDepth = 16;
+            cabinet.ConstData.CabinetConstructionInfo = new CabinetConstructionInfo
+            {
+                Width = 128,
+                Height = 64,
+                VsFreMax = 120,
+                Luminance = 800,
+                ModuleInfos = Enumerable.Range(0, 4).Select(i => new Nova.DMLayer.Object.CabinetConstruction.ModuleInfo
+                {
+                    ScanType = ModuleScanType.Scan_16,
+                    DataGroupCount = 2,
+                    ModulePointInfoStr = "points",
+                    ModuleGroupInfoArr = new[]
+                    {
+                        new ModuleGroupInfo { DataGroupInCabinet = 2 * i, ConnectIndex = i % 2 },
+                        new ModuleGroupInfo { DataGroupInCabinet = 2 * i + 1, ConnectIndex = i % 2 },
+                    },
+                }).ToArray(),
+            };
+            var file = cabinet.ConstData.CabinetConstructionInfo.FilePropertySet;
+            file.Name = name;
+            file.Model = "CAB-500";
+            file.ModifiedTime = new DateTime(2025, 5, 1);
+            file.Manufacturer = "Nova";
+            file.ClientOrderNo = "PO-7";
+            var set = cabinet.ConstData.CabinetConstructionInfo.PropertySet;
+            set.DriverChipType = new ModuleChipType { ChipCode = 20 };
+            set.DecType = (ModuleDecodeType)1;
+            set.WidthPixel = 128;
+            set.HeightPixel = 64;
+            set.WidthPhysicalSize = 500;
+            set.HeightPhysicalSize = 250;
+            set.PointSpacing = 3.9f;
+            cabinet.VarData.Width = 128;
+            cabinet.VarData.Height = 64;
+            cabinet.VarData.ModuleCols = 2;
+            cabinet.VarData.ModuleRows = 2;
+            cabinet.Program = new Program
+            {
+                ProgramName = card + "_V4",
+                FileModel = card,
+                Version = "V4.6.0.0",
+                ProgramFilePath = Path.Combine(LibCommon.ScanFilePath, card + "_V4.zip"),
+                ProgramIniFilePath = Path.Combine(LibCommon.ScanFilePath, card + "_V4.ini"),
+            };
+            return cabinet;
+        }
+
+        public static string Id(ReceiverCard cabinet) => FileIdHelper.ToHexStrFromByte(cabinet.CabinetConfigGuid);
+
+        /// <summary>Saves a new cabinet into the library, as the cabinet editor does.</summary>
+        public static bool SaveCabinet(ReceiverCard cabinet, bool overWrite = false)
+        {
+            return CabinetLibProvider.SaveLib(FileConvert.CabFileToCabinetLibInfo(cabinet), cabinet, overWrite);
         }
 
         public static LEDModuleObject Module(string name, int chipCode = 20, ModuleStatusType status = ModuleStatusType.Completed, DateTime? modified = null)

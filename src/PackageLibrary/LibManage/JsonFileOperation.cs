@@ -280,7 +280,7 @@ namespace PDLayer.LibManage
         public static string GetJsonFile(byte[] data)
         {
             string jsonStr = string.Empty;
-            jsonStr = Encoding.UTF8.GetString(data);
+            jsonStr = Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
             return jsonStr;
         }
         /// <summary>将字符串写入到文件
