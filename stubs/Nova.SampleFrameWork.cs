@@ -88,6 +88,39 @@ namespace Nova.SampleFrameWork.Utilities
         }
     }
 
+    /// <summary>
+    /// Writes a Nova cabinet package (.zlp, .ncf): a manifest.json naming one inner zip of type cabinetConfig
+    /// for each .rcfgx2 file, which holds that file and the files whose names begin with its name.
+    /// </summary>
+    internal static class CabinetPackageWriter
+    {
+        public static void Write(IEnumerable<string> files, string outPath)
+        {
+            var all = files.ToList();
+            var entries = new List<KeyValuePair<string, byte[]>>();
+            var listed = new List<NcfPackageUtils.PackageFile>();
+            foreach (var cabinet in all.Where(f => Path.GetExtension(f) == ".rcfgx2"))
+            {
+                string name = Path.GetFileNameWithoutExtension(cabinet);
+                var inner = all.Where(f => Path.GetFileName(f).StartsWith(name))
+                    .Select(f => new KeyValuePair<string, byte[]>(Path.GetFileName(f), File.ReadAllBytes(f)));
+                entries.Add(new KeyValuePair<string, byte[]>(name + ".zip", ZipArchives.Write(inner)));
+                listed.Add(new NcfPackageUtils.PackageFile { type = "cabinetConfig", file = name + ".zip" });
+            }
+            var root = new NcfPackageUtils.NcfPackageRoot
+            {
+                formatVersion = 2,
+                cabinetPackage = new NcfPackageUtils.CabinetPackage
+                {
+                    description = new NcfPackageUtils.PackageDescription { date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), packName = Path.GetFileNameWithoutExtension(outPath) },
+                    files = listed
+                }
+            };
+            entries.Add(new KeyValuePair<string, byte[]>("manifest.json", Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(root))));
+            File.WriteAllBytes(outPath, ZipArchives.Write(entries));
+        }
+    }
+
     public static class NcfPackageUtils
     {
         /// <summary>The entries of an .ncp or .zlp package; both are plain zip archives here.</summary>
@@ -172,8 +205,6 @@ namespace Nova.SampleFrameWork.Utilities
         {
             public string type { get; set; }
             public string file { get; set; }
-            public string source { get; set; }
-            public string version { get; set; }
         }
     }
 
@@ -187,23 +218,12 @@ namespace Nova.SampleFrameWork.Utilities
             public string version { get; set; }
         }
 
-        /// <summary>Writes the files into an .ncf archive with a manifest.json that lists them.</summary>
+        /// <summary>Writes the files into an .ncf cabinet package.</summary>
         public static bool WriteToNcf(List<FileListItem> files, string outPath)
         {
             try
             {
-                var root = new NcfPackageUtils.NcfPackageRoot
-                {
-                    formatVersion = 2,
-                    cabinetPackage = new NcfPackageUtils.CabinetPackage
-                    {
-                        description = new NcfPackageUtils.PackageDescription { date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), packName = Path.GetFileNameWithoutExtension(outPath) },
-                        files = files.Select(f => new NcfPackageUtils.PackageFile { type = "file", file = f.filename, source = f.source, version = f.version }).ToList()
-                    }
-                };
-                var entries = files.Select(f => new KeyValuePair<string, byte[]>(f.filename, File.ReadAllBytes(f.fileFullName))).ToList();
-                entries.Add(new KeyValuePair<string, byte[]>("manifest.json", Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(root))));
-                File.WriteAllBytes(outPath, ZipArchives.Write(entries));
+                CabinetPackageWriter.Write(files.Select(f => f.fileFullName), outPath);
                 return true;
             }
             catch (Exception)
@@ -219,7 +239,7 @@ namespace Nova.SampleFrameWork.Utilities
         {
             try
             {
-                return JsonConvert.DeserializeObject<T>(json);
+                return JsonConvert.DeserializeObject<T>(json?.TrimStart('\uFEFF'));
             }
             catch (Exception)
             {

@@ -9,7 +9,8 @@ namespace PDLayer.License
 {
     public static class ZipOpreration
     {
-        public enum ZlpType { Nova = 0 }
+        /// <summary>Plain (0) is invented: a plain zip; Nova is a Nova cabinet package (.zlp).</summary>
+        public enum ZlpType { Plain = 0, Nova = 1 }
 
         public static bool DecompressFile(string file, string directory, string password = null)
         {
@@ -28,11 +29,19 @@ namespace PDLayer.License
             return Extract(data, directory);
         }
 
-        /// <summary>Packs the files into one archive, each named by its path below <paramref name="baseDirectory"/>.</summary>
+        /// <summary>
+        /// Packs the files into one archive: a Nova cabinet package, or a zip whose entries are named by their path
+        /// below <paramref name="baseDirectory"/>.
+        /// </summary>
         public static bool CompressFile(string[] files, string baseDirectory, string outFile, ZlpType type)
         {
             try
             {
+                if (type == ZlpType.Nova)
+                {
+                    Nova.SampleFrameWork.Utilities.CabinetPackageWriter.Write(files, outFile);
+                    return true;
+                }
                 string root = Path.GetFullPath(baseDirectory).TrimEnd('/', '\\') + "/";
                 if (File.Exists(outFile))
                 {

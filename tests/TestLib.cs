@@ -1,7 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Text;
 using System.Xml.Serialization;
+using Newtonsoft.Json;
+using Nova.LCT.GigabitSystem.HardwareUpdate;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object.CabinetConstruction;
 using Nova.DMLayer.Object.Helper;
@@ -134,6 +139,82 @@ namespace PDLayer.LibManage.Tests
         public static bool SaveCabinet(ReceiverCard cabinet, bool overWrite = false)
         {
             return CabinetLibProvider.SaveLib(FileConvert.CabFileToCabinetLibInfo(cabinet), cabinet, overWrite);
+        }
+
+        /// <summary>A receiver-card program's .ini (JSON).</summary>
+        public static byte[] ProgramIni(string type = "A8s", string dataVersion = "V4.6.0.0", string version = "V1.0.0")
+        {
+            return Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new
+            {
+                version,
+                time = "2025-01-02 03:04:05",
+                basicInfo = new { type, category = "ReceiveCard" },
+                data = new { dataVersion },
+                ChipSupports = new[] { new { ChipCode = 20, ChipName = "MBI5153", ChipType = "Driver", FieldFreqAdaps = new Dictionary<string, bool> { { "FFA1", true } } } },
+            }));
+        }
+
+        /// <summary>A receiver-card program's .zip, holding its Config.xml.</summary>
+        public static byte[] ProgramZip(string mcu = "1.2", string fpga = "3.4")
+        {
+            var package = new DataPackage();
+            package.FileConfigInfoList.Add(new FileConfigInfo { FileLabel = "MCU", Version = mcu, Remark = "mcu note" });
+            package.FileConfigInfoList.Add(new FileConfigInfo { FileLabel = "FPGA", Version = fpga, Remark = "fpga note" });
+            var xml = new MemoryStream();
+            new XmlSerializer(typeof(DataPackage)).Serialize(xml, package);
+            return Zip(new Dictionary<string, byte[]> { { "Config.xml", xml.ToArray() } });
+        }
+
+        public static byte[] Zip(Dictionary<string, byte[]> entries)
+        {
+            var buffer = new MemoryStream();
+            using (var zip = new ZipArchive(buffer, ZipArchiveMode.Create, true))
+            {
+                foreach (var entry in entries)
+                {
+                    using (var stream = zip.CreateEntry(entry.Key).Open())
+                    {
+                        stream.Write(entry.Value, 0, entry.Value.Length);
+                    }
+                }
+            }
+            return buffer.ToArray();
+        }
+
+        /// <summary>
+        /// An .ncp/.zlp package: a manifest naming one cabinetConfig zip per cabinet (its .rcfgx2 and a config.json
+        /// with its baseInfo), and the program the cabinets run.
+        /// </summary>
+        public static string CabinetPackage(string fileName, params ReceiverCard[] cabinets)
+        {
+            var entries = new Dictionary<string, byte[]>
+            {
+                { "A8s_V4.ini", ProgramIni() },
+                { "A8s_V4.zip", ProgramZip() },
+            };
+            foreach (var cabinet in cabinets)
+            {
+                string name = cabinet.ConstData.CabinetConstructionInfo.FilePropertySet.Name;
+                var config = new { baseInfo = new { name = name + ".rcfgx2", CabinetConfigGuid = cabinet.CabinetConfigGuid } };
+                entries.Add(name + ".zip", Zip(new Dictionary<string, byte[]>
+                {
+                    { name + ".rcfgx2", Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(cabinet)) },
+                    { "config.json", Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(config)) },
+                }));
+            }
+            var manifest = new
+            {
+                formatVersion = 2,
+                cabinetPackage = new
+                {
+                    description = new { version = "1.0", date = "2025-06-01", issue = "R2", organization = "Nova", packName = "Pack" },
+                    files = cabinets.Select(c => new { type = "cabinetConfig", file = c.ConstData.CabinetConstructionInfo.FilePropertySet.Name + ".zip" }),
+                },
+            };
+            entries.Add("manifest.json", Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(manifest)));
+            string path = TempFile(fileName);
+            File.WriteAllBytes(path, Zip(entries));
+            return path;
         }
 
         public static LEDModuleObject Module(string name, int chipCode = 20, ModuleStatusType status = ModuleStatusType.Completed, DateTime? modified = null)

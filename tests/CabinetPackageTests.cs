@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Common.Params;
+using Common.Public.Enums;
+using GalaSoft.MvvmLight.Messaging;
+using Nova.DMLayer.Object.ScanBoard;
+using PDLayer.LibManage.Provider;
+using Xunit;
+
+namespace PDLayer.LibManage.Tests
+{
+    public class CabinetPackageTests
+    {
+        public CabinetPackageTests()
+        {
+            TestLib.EmptyCabinets();
+        }
+
+        private static List<CabinetLibInfo> Index => CabinetLibProvider.CFileInfo.LibList;
+
+        /// <summary>Old name-keyed cabinets, the ones the exports take.</summary>
+        private static void OldCabinets(params string[] names)
+        {
+            foreach (var name in names)
+            {
+                JsonFileOperation.SaveConfigFile(Path.Combine(LibCommon.DefaultCabinetLibpath, name + LibCommon.CabinetExtension), TestLib.Cabinet(name));
+            }
+            CabinetLibProvider.LoadFileConfig();
+        }
+
+        [Fact]
+        public void ExportLibWritesAZlpPackageOfTheNamedCabinets()
+        {
+            OldCabinets("Z1", "Z2");
+            string zlp = TestLib.TempFile("out.zlp");
+            Assert.False(CabinetLibProvider.ExportLib(new List<string> { "Z1", "Missing" }, zlp));
+            Assert.True(CabinetLibProvider.ExportLib(new List<string> { "Z1", "Z2" }, zlp));
+            Assert.Equal(2, CabinetLibProvider.GetNcfFilesNum(zlp, false).FileNum);
+        }
+
+        [Fact]
+        public void ExportNcfWritesAnNcfPackageOfTheNamedCabinets()
+        {
+            OldCabinets("N1");
+            string ncf = TestLib.TempFile("out.ncf");
+            Assert.False(CabinetLibProvider.ExportNcf(new List<string> { "Missing" }, ncf));
+            Assert.True(CabinetLibProvider.ExportNcf(new List<string> { "N1" }, ncf));
+            Assert.Equal(1, CabinetLibProvider.GetNcfFilesNum(ncf, false).FileNum);
+        }
+
+        [Fact]
+        public void GetNcfFilesNumReadsTheDescriptionAndCountsCabinets()
+        {
+            string ncp = TestLib.CabinetPackage("pack.ncp", TestLib.Cabinet("C1"), TestLib.Cabinet("C2"));
+            var file = CabinetLibProvider.GetNcfFilesNum(ncp, true);
+            Assert.Equal(("pack.ncp", "pack", "1.0", "2025-06-01", "R2", "Nova", "2"), (file.PackageFullName, file.PackageName, file.Version, file.PublishingTime, file.Issue, file.CompanyName, file.Note));
+            Assert.Equal((2, 1), (file.FileNum, file.PublishingType));
+            Assert.Equal(0, CabinetLibProvider.GetNcfFilesNum(ncp, false).PublishingType);
+        }
+
+        [Fact]
+        public void ImportNcfFilesSavesNewCabinetsAndProgramsAndHandsBackTheSameOnes()
+        {
+            var received = new List<Tuple<CabinetLibInfo, ReceiverCard>>();
+            Messenger.Default.Register<Tuple<CabinetLibInfo, ReceiverCard>>(this, MessengerToken.ImportCabinetFile, received.Add);
+            var cabinet = TestLib.Cabinet("Imported");
+            string ncp = TestLib.CabinetPackage("one.ncp", cabinet);
+            var type = ImportType.Default;
+            bool same = true;
+
+            Assert.Equal(1, CabinetLibProvider.ImportNcfFiles("folder-9", ncp, true, out var sameName, out _, ref type, ref same));
+            Assert.Empty(sameName);
+            var entry = Index.Single();
+            Assert.Equal(("Imported", TestLib.Id(cabinet), "folder-9", "A8s"), (entry.CabinetName, entry.FileID, entry.FolderId, entry.ReceiveCardType));
+            Assert.True(File.Exists(Path.Combine(LibCommon.ScanFilePath, "A8s_V4.zip")));
+            Assert.Contains(ScanProvider.Operation.GetInstance().fileOp.ScanFiles, p => p.FileName == "A8s_V4" && p.MCUVersion == "1.2");
+            Assert.Equal("Imported", received.Single(m => m.Item1.FileID == entry.FileID).Item1.CabinetName);
+
+            Assert.Equal(0, CabinetLibProvider.ImportNcfFiles("", ncp, true, out sameName, out _, ref type, ref same));
+            Assert.Equal("Imported.rcfgx2", sameName.Single().Item1);
+            Assert.Empty(CabinetLibProvider.ImportCabinetFiles(sameName, true));
+            Assert.Single(Index);
+            Assert.Empty(CabinetLibProvider.ImportCabinetFiles(sameName, false));
+            Assert.Equal(2, Index.Count(c => c.CabinetName == "Imported"));
+        }
+
+        [Fact]
+        public void ImportNcfFilesRefusesAnIrregularCabinetAndReadsAnEmptyPackage()
+        {
+            var irregular = TestLib.Cabinet("Irregular");
+            irregular.Scanboard02Info.IsIrRegularNew = true;
+            var type = ImportType.Default;
+            bool same = true;
+            Assert.Equal(0, CabinetLibProvider.ImportNcfFiles("", TestLib.CabinetPackage("irr.ncp", irregular), true, out var sameName, out _, ref type, ref same));
+            Assert.Equal(ImportType.isNotIrRegual, type);
+            Assert.Empty(Index);
+
+            ConstValue.Instance.IsIrRegularCabinet = true;
+            try
+            {
+                type = ImportType.Default;
+                Assert.Equal(1, CabinetLibProvider.ImportNcfFiles("", TestLib.CabinetPackage("irr.ncp", irregular), true, out sameName, out _, ref type, ref same));
+                Assert.Equal(ImportType.Default, type);
+                Assert.True(Index.Single().IsIrRegular);
+            }
+            finally
+            {
+                ConstValue.Instance.IsIrRegularCabinet = false;
+            }
+
+            string empty = TestLib.TempFile("empty.ncp");
+            File.WriteAllBytes(empty, TestLib.Zip(new Dictionary<string, byte[]>()));
+            Assert.Equal(0, CabinetLibProvider.ImportNcfFiles("", empty, true, out sameName, out _, ref type, ref same));
+            Assert.Equal(string.Empty, sameName.Single().Item1);
+        }
+
+        [Fact]
+        public void ImportNcfPutsTheCabinetsIntoTheNcpTempFolder()
+        {
+            string ncp = TestLib.CabinetPackage("temp.ncp", TestLib.Cabinet("T1"), TestLib.Cabinet("T2"));
+            Assert.True(CabinetLibProvider.ImportNcf(ncp, true, out var cabinets, out string packName));
+            Assert.Equal("Pack", packName);
+            Assert.Equal(new[] { "T1", "T2" }, cabinets.Keys.OrderBy(k => k));
+            Assert.True(File.Exists(Path.Combine(LibCommon.NcpTempFolder, "T1.rcfgx2")));
+            Assert.Equal("T2", CabinetLibProvider.GetCabinet(Path.Combine(LibCommon.NcpTempFolder, "T2.rcfgx2")).ConstData.CabinetConstructionInfo.FilePropertySet.Name);
+            Assert.Empty(Index);
+        }
+    }
+}
