@@ -141,6 +141,40 @@ namespace PDLayer.LibManage.Tests
             return CabinetLibProvider.SaveLib(FileConvert.CabFileToCabinetLibInfo(cabinet), cabinet, overWrite);
         }
 
+        /// <summary>An empty program library with its saved configuration gone, loaded again.</summary>
+        public static ScanProvider.Operation EmptyPrograms()
+        {
+            EnsureFolders();
+            foreach (var file in Directory.GetFiles(LibCommon.ScanFilePath))
+            {
+                File.Delete(file);
+            }
+            File.Delete(LibCommon.ScanFileConfigPath);
+            var operation = ScanProvider.Operation.GetInstance();
+            operation.Reload();
+            return operation;
+        }
+
+        /// <summary>A program in the Scan folder: its .ini and its .zip.</summary>
+        public static void ScanProgram(string name, string mcu = "1.2")
+        {
+            File.WriteAllBytes(Path.Combine(LibCommon.ScanFilePath, name + ".ini"), ProgramIni());
+            File.WriteAllBytes(Path.Combine(LibCommon.ScanFilePath, name + ".zip"), ProgramZip(mcu));
+        }
+
+        /// <summary>An .image: a zip of a program's .ini and .zip.</summary>
+        public static string Image(string name, bool withZip = true)
+        {
+            var entries = new Dictionary<string, byte[]> { { name + ".ini", ProgramIni() } };
+            if (withZip)
+            {
+                entries.Add(name + ".zip", ProgramZip());
+            }
+            string path = TempFile(name + ".image");
+            File.WriteAllBytes(path, Zip(entries));
+            return path;
+        }
+
         /// <summary>A receiver-card program's .ini (JSON).</summary>
         public static byte[] ProgramIni(string type = "A8s", string dataVersion = "V4.6.0.0", string version = "V1.0.0")
         {

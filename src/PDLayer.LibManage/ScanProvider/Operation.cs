@@ -125,7 +125,7 @@ namespace PDLayer.LibManage.ScanProvider
 
         public void UpdateScanFileConfigFile()
         {
-          
+            fileOp.SaveProgramFileConfig();
         }
     }
 }
