@@ -99,11 +99,7 @@ namespace Nova.DMLayer.Object.CabinetPropertySet
     public class CabinetFilePropertySet
     {
         public string Name { get; set; }
-        public string Model { get; set; }
-        public DateTime ModifiedTime { get; set; }
-        public CabinetFileStatus Status { get; set; }
         public NcfPackageUtils.CabinetFileStatusNew NewState { get; set; }
-        public int AmendmentNum { get; set; }
         public string Manufacturer { get; set; }
         public string ClientOrderNo { get; set; }
         public string NCPPublishNum { get; set; }
@@ -132,11 +128,11 @@ namespace Nova.DMLayer.Object.CabinetConstruction
             return new CabinetBasePropertySet
             {
                 Name = file.Name,
-                Model = file.Model,
-                ModifiedTime = file.ModifiedTime,
-                Status = file.Status,
+                Model = set.Model,
+                ModifiedTime = set.ModifiedTime,
+                Status = set.Status,
                 NewState = file.NewState,
-                AmendmentNum = file.AmendmentNum,
+                AmendmentNum = set.AmendmentNum,
                 DecType = set.DecType,
                 DecodeTypePro = set.DecodeTypePro,
                 DriverChipType = set.DriverChipType,

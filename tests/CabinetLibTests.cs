@@ -67,7 +67,7 @@ namespace PDLayer.LibManage.Tests
             Assert.Equal(id + ".pdf", cabinet.ConstData.CabinetConstructionInfo.FilePropertySet.CabinetReportName);
 
             Assert.False(TestLib.SaveCabinet(cabinet));
-            cabinet.ConstData.CabinetConstructionInfo.FilePropertySet.Model = "CAB-600";
+            cabinet.ConstData.CabinetConstructionInfo.PropertySet.Model = "CAB-600";
             Assert.True(TestLib.SaveCabinet(cabinet, true));
             Assert.Equal("CAB-600", Index.Single().CabinetType);
         }
@@ -78,7 +78,7 @@ namespace PDLayer.LibManage.Tests
             var cabinet = TestLib.Cabinet("Edited");
             TestLib.SaveCabinet(cabinet);
             string id = TestLib.Id(cabinet);
-            cabinet.ConstData.CabinetConstructionInfo.FilePropertySet.Model = "CAB-700";
+            cabinet.ConstData.CabinetConstructionInfo.PropertySet.Model = "CAB-700";
             Assert.True(CabinetLibProvider.EditLib(FileConvert.CabFileToCabinetLibInfo(cabinet), id, cabinet));
             Assert.Equal("CAB-700", Index.Single().CabinetType);
 
@@ -113,15 +113,15 @@ namespace PDLayer.LibManage.Tests
             TestLib.SaveCabinet(cabinet);
             string id = TestLib.Id(cabinet);
             var stale = TestLib.Cabinet("Read");
-            stale.ConstData.CabinetConstructionInfo.FilePropertySet.Model = "stale";
+            stale.ConstData.CabinetConstructionInfo.PropertySet.Model = "stale";
             JsonFileOperation.SaveConfigFile(ByName(id), stale);
 
             ReceiverCard read = null;
             Assert.True(CabinetLibProvider.GetCabinetObject(id, ref read));
-            Assert.Equal("CAB-500", read.ConstData.CabinetConstructionInfo.FilePropertySet.Model);
+            Assert.Equal("CAB-500", read.ConstData.CabinetConstructionInfo.PropertySet.Model);
             File.Delete(ById(id));
             Assert.True(CabinetLibProvider.GetCabinetObject(id, ref read));
-            Assert.Equal("stale", read.ConstData.CabinetConstructionInfo.FilePropertySet.Model);
+            Assert.Equal("stale", read.ConstData.CabinetConstructionInfo.PropertySet.Model);
 
             Assert.Equal("Read", CabinetLibProvider.GetCabinet(ByName(id)).ConstData.CabinetConstructionInfo.FilePropertySet.Name);
             Assert.True(CabinetLibProvider.GetCabinetObject2(ByName(id), ref read));

@@ -106,11 +106,11 @@ namespace PDLayer.LibManage.Tests
             };
             var file = cabinet.ConstData.CabinetConstructionInfo.FilePropertySet;
             file.Name = name;
-            file.Model = "CAB-500";
-            file.ModifiedTime = new DateTime(2025, 5, 1);
             file.Manufacturer = "Nova";
             file.ClientOrderNo = "PO-7";
             var set = cabinet.ConstData.CabinetConstructionInfo.PropertySet;
+            set.Model = "CAB-500";
+            set.ModifiedTime = new DateTime(2025, 5, 1);
             set.DriverChipType = new ModuleChipType { ChipCode = 20 };
             set.DecType = (ModuleDecodeType)1;
             set.WidthPixel = 128;
