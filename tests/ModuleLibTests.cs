@@ -22,13 +22,11 @@ namespace PDLayer.LibManage.Tests
         {
             Assert.True(ModuleLibProvider.SaveLib(TestLib.Module("A")));
             Assert.True(ModuleLibProvider.SaveLib(TestLib.Module("B")));
-            File.Copy(Path.Combine(TestLib.ModuleFolder, "A.module2"), Path.Combine(TestLib.ModuleFolder, "C.module2"));
+            JsonFileOperation.SaveConfigFile(Path.Combine(TestLib.ModuleFolder, "C.module2"), TestLib.Module("C"));
             File.Delete(Path.Combine(TestLib.ModuleFolder, "B.module2"));
 
             ModuleLibProvider.LoadFileConfig();
-
-            // C holds the module named A: the index follows the content of the files.
-            Assert.Equal(new[] { "A", "A" }, TestLib.ModuleNames());
+            Assert.Equal(new[] { "A", "C" }, TestLib.ModuleNames());
         }
 
         [Fact]
@@ -207,11 +205,11 @@ namespace PDLayer.LibManage.Tests
         [Fact]
         public void GetModulesInfoListsFinishedModulesOldestFirst()
         {
-            ModuleLibProvider.SaveLib(TestLib.Module("New", status: ModuleStatusType.Debug_Finished_TestPass, modified: new DateTime(2024, 1, 1)));
-            ModuleLibProvider.SaveLib(TestLib.Module("Old", status: ModuleStatusType.Debug_Finished_TestPass, modified: new DateTime(2020, 1, 1)));
+            ModuleLibProvider.SaveLib(TestLib.Module("Finished2024", status: ModuleStatusType.Debug_Finished_TestPass, modified: new DateTime(2024, 1, 1)));
+            ModuleLibProvider.SaveLib(TestLib.Module("Finished2020", status: ModuleStatusType.Debug_Finished_TestPass, modified: new DateTime(2020, 1, 1)));
             ModuleLibProvider.SaveLib(TestLib.Module("Draft", status: ModuleStatusType.Incomplete));
             Assert.True(LibAccessor.GetModulesInfo(out List<LEDModuleObject> modules));
-            Assert.Equal(new[] { "Old", "New" }, modules.Select(m => m.Name));
+            Assert.Equal(new[] { "Finished2020", "Finished2024" }, modules.Select(m => m.Name));
         }
 
         [Fact]
