@@ -4,7 +4,7 @@ using System;
 
 namespace Controls.MessageBox
 {
-    public enum NovaMessageBoxImage { None = 0, Error }
+    public enum NovaMessageBoxImage { Error }
 
     public static class NovaMessageBox
     {

@@ -1,9 +1,11 @@
 // Stand-in for the maker's PDLayer.License assembly (its zip packaging of library files), which no registry serves.
 // Real zip archives through System.IO.Compression; archives are extracted flat into the target folder.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using Nova.SampleFrameWork.Utilities;
 
 namespace PDLayer.License
 {
@@ -29,32 +31,18 @@ namespace PDLayer.License
             return Extract(data, directory);
         }
 
-        /// <summary>
-        /// Packs the files into one archive: a Nova cabinet package, or a zip whose entries are named by their path
-        /// below <paramref name="baseDirectory"/>.
-        /// </summary>
+        /// <summary>Packs the files into a Nova cabinet package, or into a zip of the files by their names.</summary>
         public static bool CompressFile(string[] files, string baseDirectory, string outFile, ZlpType type)
         {
             try
             {
                 if (type == ZlpType.Nova)
                 {
-                    Nova.SampleFrameWork.Utilities.CabinetPackageWriter.Write(files, outFile);
-                    return true;
+                    CabinetPackageWriter.Write(files, outFile);
                 }
-                string root = Path.GetFullPath(baseDirectory).TrimEnd('/', '\\') + "/";
-                if (File.Exists(outFile))
+                else
                 {
-                    File.Delete(outFile);
-                }
-                using (var archive = ZipFile.Open(outFile, ZipArchiveMode.Create))
-                {
-                    foreach (var file in files)
-                    {
-                        string full = Path.GetFullPath(file);
-                        string name = full.StartsWith(root) ? full.Substring(root.Length) : Path.GetFileName(full);
-                        archive.CreateEntryFromFile(full, name);
-                    }
+                    File.WriteAllBytes(outFile, ZipArchives.Write(files.Select(f => new KeyValuePair<string, byte[]>(Path.GetFileName(f), File.ReadAllBytes(f)))));
                 }
                 return true;
             }

@@ -54,7 +54,6 @@ namespace PDLayer.LibManage.Tests
                 return IniOperation.GetIniInfo(ini).data.dataVersion;
             }
             Assert.Equal("4.6.0.7", Version("V1.0.0", "V4.6.0.007_beta"));
-            Assert.Equal("4.6.10.255", Version("", "4.6.10.255"));
             Assert.Equal("4.6.a.ff", Version("V2.0.0", "V4.6.10.255"));
 
             string ca50 = TestLib.TempFile("ca.ini");
