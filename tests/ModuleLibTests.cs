@@ -49,6 +49,9 @@ namespace PDLayer.LibManage.Tests
             Assert.True(ModuleLibProvider.SynLib(TestLib.Module("Generic")));
             Assert.True(File.Exists(Path.Combine(TestLib.ModuleFolder, "Generic_1.module2")));
             Assert.Equal(new[] { "Generic", "Generic_1", "P10" }, TestLib.ModuleNames());
+            ModuleLibProvider.MFileInfo.LibList.Clear();
+            ModuleLibProvider.LoadFileConfig();
+            Assert.Equal(new[] { "Generic", "Generic_1", "P10" }, TestLib.ModuleNames());
         }
 
         [Fact]
@@ -165,6 +168,10 @@ namespace PDLayer.LibManage.Tests
 
             Assert.True(ModuleLibProvider.ImportLib(TestLib.LctModuleFile(TestLib.Module("Lct")), out files, out errors, out successes));
             Assert.Equal(("Lct", 0, 1), (files.Single().Name, errors, successes));
+            string single = TestLib.TempFile("Single.module2");
+            JsonFileOperation.SaveConfigFile(single, TestLib.Module("Single"));
+            Assert.True(ModuleLibProvider.ImportLib(single, out files, out errors, out successes));
+            Assert.Equal(("Single", 0, 1), (files.Single().Name, errors, successes));
             Assert.True(ModuleLibProvider.ImportLib(TestLib.LctModuleFile(TestLib.Module("Unknown", chipCode: 999)), out files, out errors, out successes));
             Assert.Equal((0, 1, 0), (files.Count, errors, successes));
             Assert.Empty(TestLib.ModuleNames());

@@ -286,7 +286,11 @@ namespace PDLayer.LibManage.Provider
                 return true;
             }
 
-            if (!ZipOpreration.DecompressFile(filePath, LibCommon.TempFolder, null))
+            if (Path.GetExtension(filePath) == _suffix)
+            {
+                File.Copy(filePath, LibCommon.TempFolder + Path.GetFileName(filePath), true);
+            }
+            else if (!ZipOpreration.DecompressFile(filePath, LibCommon.TempFolder, null))
             {
                 numErr++;
                 return false;
@@ -852,7 +856,7 @@ namespace PDLayer.LibManage.Provider
                         string strModHardFile = GetFullFileName(tmp);
                         if (!File.Exists(strModHardFile))
                         {
-                            libInfo.ModuleName = tmp;
+                            libInfo.ModuleName = fileInfo.Name = tmp;
                             break;
                         }
 
