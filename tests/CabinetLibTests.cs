@@ -34,15 +34,27 @@ namespace PDLayer.LibManage.Tests
             var broken = TestLib.Cabinet("Broken");
             broken.ConstData.CabinetConstructionInfo = null;
             JsonFileOperation.SaveConfigFile(ById(TestLib.Id(broken)), broken);
+            var noId = TestLib.Cabinet("NoId");
+            noId.CabinetConfigGuid = null;
+            JsonFileOperation.SaveConfigFile(ById("NoId"), noId);
+            File.WriteAllText(ById("Empty"), "");
+            File.WriteAllText(ByName("Empty"), "");
 
             Assert.True(CabinetLibProvider.LoadFileConfig());
             Assert.Equal(new[] { "NewCab", "OldCab" }, Index.Select(c => c.CabinetName).OrderBy(n => n));
             Assert.Equal(TestLib.Id(byId), Index.Single(c => c.CabinetName == "NewCab").FileID);
+            Assert.False(File.Exists(ById("NoId")) || File.Exists(ById("Empty")) || File.Exists(ByName("Empty")));
 
             var added = TestLib.Cabinet("Added");
             JsonFileOperation.SaveConfigFile(ById(TestLib.Id(added)), added);
-            Assert.True(CabinetLibProvider.Update(new List<string> { ById(TestLib.Id(added)) }));
+            File.WriteAllText(ById("Empty"), "");
+            Assert.True(CabinetLibProvider.Update(new List<string> { ById("Empty"), ById(TestLib.Id(added)) }));
             Assert.Contains(Index, c => c.FileID == TestLib.Id(added));
+            added.ConstData.CabinetConstructionInfo.PropertySet.Model = "CAB-900";
+            JsonFileOperation.SaveConfigFile(ById(TestLib.Id(added)), added);
+            Assert.True(CabinetLibProvider.Update(new List<string> { ById(TestLib.Id(added)) }));
+            Assert.Equal("CAB-900", Index.Single(c => c.FileID == TestLib.Id(added)).CabinetType);
+            Assert.True(File.Exists(ById(TestLib.Id(added))));
         }
 
         [Fact]
@@ -93,6 +105,21 @@ namespace PDLayer.LibManage.Tests
             Assert.True(File.Exists(ById(TestLib.Id(old))));
             Assert.Equal(TestLib.Id(old), Index.Single(c => c.CabinetName == "OldName").FileID);
             Assert.Equal(2, Index.Count);
+
+            // The report moves beside the id-keyed cabinet, from the old library or staying in the new one.
+            var reported = TestLib.Cabinet("Rep");
+            reported.CabinetConfigGuid = null;
+            reported.ConstData.CabinetConstructionInfo.FilePropertySet.CabinetReportName = "Rep report.pdf";
+            JsonFileOperation.SaveConfigFile(ByName("Rep"), reported);
+            File.WriteAllText(Path.Combine(LibCommon.DefaultCabinetLibpath, "Rep report.pdf"), "report");
+            CabinetLibProvider.LoadFileConfig();
+            reported.CabinetConfigGuid = Nova.DMLayer.Object.Helper.FileIdHelper.GenerateFileIDBytes();
+            string report = TestLib.Id(reported) + ".pdf";
+            Assert.True(CabinetLibProvider.EditLib(FileConvert.CabFileToCabinetLibInfo(reported), "Rep", reported));
+            Assert.Equal(report, reported.ConstData.CabinetConstructionInfo.FilePropertySet.CabinetReportName);
+            Assert.True(File.Exists(Path.Combine(LibCommon.CabinetLibByIdPath, report)));
+            Assert.True(CabinetLibProvider.EditLib(FileConvert.CabFileToCabinetLibInfo(reported), "Rep", reported));
+            Assert.True(File.Exists(Path.Combine(LibCommon.CabinetLibByIdPath, report)));
         }
 
         [Fact]

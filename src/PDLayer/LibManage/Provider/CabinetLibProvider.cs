@@ -230,12 +230,14 @@ namespace PDLayer.LibManage.Provider
                 {
                     Common.Log.LogHelper.WriteLog("CabinetLibProvider.Update", "ErrorFile Delete" + file, Common.Log.ErrLevel.Error);
                     File.Delete(file);
+                    continue;
                 }
                 //如果没有FileID，则删除 
                 if (receivercard.CabinetConfigGuid == null || !receivercard.CabinetConfigGuid.Any())
                 {
                     Common.Log.LogHelper.WriteLog("CabinetLibProvider.Update", "ErrorFile no FileID" + file, Common.Log.ErrLevel.Error);
                     File.Delete(file);
+                    continue;
                 }
 
                 // 箱体对象
@@ -338,6 +340,7 @@ namespace PDLayer.LibManage.Provider
                 {
                     Common.Log.LogHelper.WriteLog("CabinetLibProvider.UpdateOld", "ErrorFile Delete" + file, Common.Log.ErrLevel.Error);
                     File.Delete(file);
+                    continue;
                 }
                 // 箱体对象
                 var cabinetinfo = FileConvert.CabFileToCabinetLibInfo(receivercard);
@@ -396,6 +399,7 @@ namespace PDLayer.LibManage.Provider
                 {
                     Common.Log.LogHelper.WriteLog("CabinetLibProvider.Update", "ErrorFile Delete" + file, Common.Log.ErrLevel.Error);
                     File.Delete(file);
+                    continue;
                 }
                 // 箱体对象
                 var cabinetinfo = FileConvert.CabFileToCabinetLibInfo(receivercard);
@@ -414,7 +418,6 @@ namespace PDLayer.LibManage.Provider
                 {
                     Common.Log.LogHelper.WriteLog("CabinetLibProvider.Update", "SameFile Delete" + file, Common.Log.ErrLevel.Error);
                     Common.Log.LogHelper.WriteLog("CabinetLibProvider.Update", JsonFileOperation.GetJsonFile(file), Common.Log.ErrLevel.Error);
-                    File.Delete(file);
                     _cFileInfo.LibList.Remove(containInfo);
                 }
                 _cFileInfo.LibList.Add(cabinetinfo);
@@ -1219,9 +1222,13 @@ namespace PDLayer.LibManage.Provider
                     if (!string.IsNullOrEmpty(receiverCard.ConstData.CabinetConstructionInfo.FilePropertySet.CabinetReportName))
                     {
                         string tempFileName = receiverCard.ConstData.CabinetConstructionInfo.FilePropertySet.CabinetReportName;
+                        string tempFullName = Path.Combine(File.Exists(Path.Combine(LibCommon.DefaultCabinetLibpath, tempFileName)) ? LibCommon.DefaultCabinetLibpath : LibCommon.CabinetLibByIdPath, tempFileName);
                         var exten = Path.GetExtension(receiverCard.ConstData.CabinetConstructionInfo.FilePropertySet.CabinetReportName);
                         receiverCard.ConstData.CabinetConstructionInfo.FilePropertySet.CabinetReportName = cabinetInfo.FileID + exten;
-                        File.Move(Path.Combine(LibCommon.CabinetLibByIdPath, tempFileName), Path.Combine(LibCommon.DefaultCabinetLibpath, receiverCard.ConstData.CabinetConstructionInfo.FilePropertySet.CabinetReportName));
+                        if (tempFullName != Path.Combine(LibCommon.CabinetLibByIdPath, receiverCard.ConstData.CabinetConstructionInfo.FilePropertySet.CabinetReportName))
+                        {
+                            File.Move(tempFullName, Path.Combine(LibCommon.CabinetLibByIdPath, receiverCard.ConstData.CabinetConstructionInfo.FilePropertySet.CabinetReportName));
+                        }
                     }
                 }
 
