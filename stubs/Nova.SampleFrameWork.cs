@@ -99,10 +99,12 @@ namespace Nova.SampleFrameWork.Utilities
             var all = files.ToList();
             var entries = new List<KeyValuePair<string, byte[]>>();
             var listed = new List<NcfPackageUtils.PackageFile>();
-            foreach (var cabinet in all.Where(f => Path.GetExtension(f) == ".rcfgx2"))
+            var names = all.Where(f => Path.GetExtension(f) == ".rcfgx2").Select(Path.GetFileNameWithoutExtension).ToList();
+            // a file belongs to the cabinet whose name is the longest beginning of the file's name
+            Func<string, string> owner = f => names.Where(n => Path.GetFileName(f).StartsWith(n)).OrderByDescending(n => n.Length).FirstOrDefault();
+            foreach (string name in names)
             {
-                string name = Path.GetFileNameWithoutExtension(cabinet);
-                var inner = all.Where(f => Path.GetFileName(f).StartsWith(name))
+                var inner = all.Where(f => owner(f) == name)
                     .Select(f => new KeyValuePair<string, byte[]>(Path.GetFileName(f), File.ReadAllBytes(f)));
                 entries.Add(new KeyValuePair<string, byte[]>(name + ".zip", ZipArchives.Write(inner)));
                 listed.Add(new NcfPackageUtils.PackageFile { type = "cabinetConfig", file = name + ".zip" });

@@ -20,7 +20,7 @@ namespace PDLayer.LibManage.Tests
 
         private static List<CabinetLibInfo> Index => CabinetLibProvider.CFileInfo.LibList;
 
-        /// <summary>Old name-keyed cabinets, the ones the exports take.</summary>
+        /// <summary>Old name-keyed cabinets.</summary>
         private static void OldCabinets(params string[] names)
         {
             foreach (var name in names)
@@ -31,23 +31,41 @@ namespace PDLayer.LibManage.Tests
         }
 
         [Fact]
-        public void ExportLibWritesAZlpPackageOfTheNamedCabinets()
+        public void ExportLibWritesAZlpPackageOfSavedCabinetsThatImportsBack()
         {
-            OldCabinets("Z1", "Z2");
+            var wall = TestLib.Cabinet("Wall-P3.9");
+            var floor = TestLib.Cabinet("Floor-P2.6");
+            floor.ConstData.CabinetConstructionInfo.PropertySet.Model = "CAB-260";
+            TestLib.SaveCabinet(wall);
+            TestLib.SaveCabinet(floor);
+            var ids = new List<string> { TestLib.Id(wall), TestLib.Id(floor) };
             string zlp = TestLib.TempFile("out.zlp");
-            Assert.False(CabinetLibProvider.ExportLib(new List<string> { "Z1", "Missing" }, zlp));
-            Assert.True(CabinetLibProvider.ExportLib(new List<string> { "Z1", "Z2" }, zlp));
+            Assert.False(CabinetLibProvider.ExportLib(new List<string> { ids[0], "Missing" }, zlp));
+            Assert.True(CabinetLibProvider.ExportLib(ids, zlp));
             Assert.Equal(2, CabinetLibProvider.GetNcfFilesNum(zlp, false).FileNum);
+
+            TestLib.EmptyCabinets();
+            var type = ImportType.Default;
+            bool same = true;
+            Assert.Equal(2, CabinetLibProvider.ImportNcfFiles("", zlp, false, out var sameName, out _, ref type, ref same));
+            Assert.Equal("CAB-260", Index.Single(c => c.FileID == ids[1]).CabinetType);
+            Assert.Equal("Wall-P3.9", Index.Single(c => c.FileID == ids[0]).CabinetName);
+            Assert.Equal(0, CabinetLibProvider.ImportNcfFiles("", zlp, false, out sameName, out _, ref type, ref same));
+            Assert.Equal(ids.Select(id => id + LibCommon.CabinetExtension).OrderBy(n => n), sameName.Select(s => s.Item1).OrderBy(n => n));
         }
 
         [Fact]
-        public void ExportNcfWritesAnNcfPackageOfTheNamedCabinets()
+        public void ExportNcfWritesOneCabinetPerInnerZip()
         {
-            OldCabinets("N1");
+            OldCabinets("Pfx-P10", "Pfx-P10-Outdoor");
+            var saved = TestLib.Cabinet("Stage-P4.8");
+            TestLib.SaveCabinet(saved);
             string ncf = TestLib.TempFile("out.ncf");
             Assert.False(CabinetLibProvider.ExportNcf(new List<string> { "Missing" }, ncf));
-            Assert.True(CabinetLibProvider.ExportNcf(new List<string> { "N1" }, ncf));
-            Assert.Equal(1, CabinetLibProvider.GetNcfFilesNum(ncf, false).FileNum);
+            Assert.True(CabinetLibProvider.ExportNcf(new List<string> { "Pfx-P10", "Pfx-P10-Outdoor", TestLib.Id(saved) }, ncf));
+            Assert.Equal(3, CabinetLibProvider.GetNcfFilesNum(ncf, false).FileNum);
+            Assert.True(CabinetLibProvider.ImportNcf(ncf, false, out var cabinets, out _));
+            Assert.Equal(new[] { "Pfx-P10", "Pfx-P10-Outdoor", TestLib.Id(saved) }.OrderBy(n => n), cabinets.Keys.OrderBy(k => k));
         }
 
         [Fact]

@@ -60,7 +60,7 @@ namespace PDLayer.LibManage.Tests
             cabinet.RevisionInfos.Add(new RevisionInfo { pulishType = 0, revision = "3" });
             string Name(NcpNameRuleItemType type) => NameRuleProvider.GetName(type, cabinet);
 
-            Assert.Equal(new[] { "Nova", "Cab", "500x250", "128x64", "PO-7", "B3", "ICN2153", "16", "", "16", "240", "" },
+            Assert.Equal(new[] { "Nova", "Cab", "500x250", "128x64", "PO-7", "B3", "ICN2153", "16", "", "16", "240", "800" },
                 new[]
                 {
                     NcpNameRuleItemType.Manufacturer, NcpNameRuleItemType.CabinetName, NcpNameRuleItemType.CabinetSize,

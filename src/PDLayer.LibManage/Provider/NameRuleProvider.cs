@@ -270,7 +270,7 @@ namespace PDLayer.LibManage.Provider
 
         public static string GetPeakBrightness(ReceiverCard receiverCard)
         {
-            return "";
+            return receiverCard?.ConstData?.CabinetConstructionInfo?.Luminance.ToString() ?? "";
         }
 
         public static string GetMaxFrameRate(ReceiverCard receiverCard)

@@ -1014,9 +1014,10 @@ namespace PDLayer.LibManage.Provider
             LibCommon.ClearTempFile();
             foreach (var item in fileNames)
             {
-                if (File.Exists(GetFullFileName(item)))
+                string fullFileName = File.Exists(GetFullFileNameByCabinetId(item)) ? GetFullFileNameByCabinetId(item) : GetFullFileName(item);
+                if (File.Exists(fullFileName))
                 {
-                    File.Copy(GetFullFileName(item), LibCommon.TempFolder + item + _suffix, true);
+                    File.Copy(fullFileName, LibCommon.TempFolder + item + _suffix, true);
                 }
                 else
                 {
@@ -1045,9 +1046,10 @@ namespace PDLayer.LibManage.Provider
             LibCommon.ClearTempFile();
             foreach (var item in fileNames)
             {
-                if (File.Exists(GetFullFileName(item)))
+                string fullFileName = File.Exists(GetFullFileNameByCabinetId(item)) ? GetFullFileNameByCabinetId(item) : GetFullFileName(item);
+                if (File.Exists(fullFileName))
                 {
-                    File.Copy(GetFullFileName(item), LibCommon.TempFolder + item + _suffix, true);
+                    File.Copy(fullFileName, LibCommon.TempFolder + item + _suffix, true);
                     if (File.Exists(Path.Combine(Environment.CurrentDirectory, item + "-tlvBin.tlv")))
                     {
                         File.Move(Path.Combine(Environment.CurrentDirectory, item + "-tlvBin.tlv"), Path.Combine(LibCommon.TempFolder, item + "-tlvBin.tlv"));
