@@ -1,7 +1,9 @@
 // Saves a module named on the command line into the local module library and lists the library.
 using System;
+using System.Collections.Generic;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object.Module;
+using PDLayer.LibManage;
 using PDLayer.LibManage.Provider;
 
 internal static class Example
@@ -28,7 +30,7 @@ internal static class Example
         {
             Console.Error.WriteLine("not saved: " + args[0]);
         }
-        foreach (var info in ModuleLibProvider.MFileInfo.LibList)
+        foreach (var info in ModuleLibProvider.MFileInfo.LibList ?? new List<ModuleLibInfo>())
         {
             Console.WriteLine("{0}\t{1}x{2}\t{3}\t{4} scan", info.ModuleName, info.Width, info.Height, info.DriverChip, info.ScanCount);
         }
