@@ -45,6 +45,19 @@ namespace PDLayer.LibManage.Tests
             Assert.Equal(TestLib.Id(byId), Index.Single(c => c.CabinetName == "NewCab").FileID);
             Assert.False(File.Exists(ById("NoId")) || File.Exists(ById("Empty")) || File.Exists(ByName("Empty")));
 
+            var paths = LibFileConfig.GetInstance().GetFileConfig();
+            string byIdIndex = paths.CabinetByIdXMLConfig;
+            paths.CabinetByIdXMLConfig = Directory.GetFiles(LibCommon.CabinetLibByIdPath, "*.xml").Single(); // as the folder lists it, so the saved index is read
+            try
+            {
+                Assert.True(CabinetLibProvider.LoadFileConfig());
+                Assert.Equal(new[] { "NewCab", "OldCab" }, Index.Select(c => c.CabinetName).OrderBy(n => n));
+            }
+            finally
+            {
+                paths.CabinetByIdXMLConfig = byIdIndex;
+            }
+
             var added = TestLib.Cabinet("Added");
             JsonFileOperation.SaveConfigFile(ById(TestLib.Id(added)), added);
             File.WriteAllText(ById("Empty"), "");
@@ -198,6 +211,13 @@ namespace PDLayer.LibManage.Tests
                 ReceiverCard read = null;
                 Assert.True(CabinetLibProvider.GetCabinetObject(TestLib.Id(cabinet), ref read));
                 Assert.Equal(8, read.VarData.HubMappingInfos.Count);
+
+                var shared = TestLib.Cabinet("Shared");
+                var modules = shared.ConstData.CabinetConstructionInfo.ModuleInfos;
+                modules[2].ModulePointInfoStr = modules[3].ModulePointInfoStr = "other points";
+                TestLib.SaveCabinet(shared);
+                Assert.True(CabinetLibProvider.GetCabinetObject(TestLib.Id(shared), ref read));
+                Assert.Equal(new[] { 0, 0, 1, 1 }, read.ConstData.CabinetConstructionInfo.ModuleInfos.Select(m => m.ModuleTypeId));
             }
             finally
             {

@@ -105,6 +105,19 @@ namespace PDLayer.LibManage.Tests
         }
 
         [Fact]
+        public void CabinetsInAFolderOfTheirZipAreImportedIntoTheLibraryFolders()
+        {
+            string ncp = TestLib.CabinetPackage("deep.ncp", "cabinets/", new[] { TestLib.Cabinet("Deep") });
+            var type = ImportType.Default;
+            bool same = true;
+            Assert.Equal(1, CabinetLibProvider.ImportNcfFiles("", ncp, true, out _, out _, ref type, ref same));
+            Assert.Equal(new byte[] { 7 }, File.ReadAllBytes(Path.Combine(LibCommon.DefaultCabinetLibpath, "Deep-report.xlsx")));
+            Assert.True(CabinetLibProvider.ImportNcf(ncp, true, out var cabinets, out _));
+            Assert.Equal("Deep", cabinets.Keys.Single());
+            Assert.True(File.Exists(Path.Combine(LibCommon.NcpTempFolder, "Deep.rcfgx2")));
+        }
+
+        [Fact]
         public void ImportNcfFilesRefusesAnIrregularCabinetAndReadsAnEmptyPackage()
         {
             var irregular = TestLib.Cabinet("Irregular");

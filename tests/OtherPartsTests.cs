@@ -61,6 +61,9 @@ namespace PDLayer.LibManage.Tests
             cabinet.ConstData.CabinetConstructionInfo.PropertySet.DecodeTypePro = 3;
             baseInfo = FileConvert.CabFileToDimensions(cabinet, listed);
             Assert.Equal(("半成品", "1"), (baseInfo.Status, baseInfo.decodeType));
+            cabinet.VarData = null;
+            size = FileConvert.CabFileToDimensions(cabinet, listed).physicalProperies.dimensions;
+            Assert.Equal((128, 64, 0, 0), (size.horizontalPixels, size.verticalPixels, size.horizontalLDMs, size.verticalLDMs));
             cabinet.ConstData.CabinetConstructionInfo = null;
             Assert.Null(FileConvert.CabFileToDimensions(cabinet, listed));
         }

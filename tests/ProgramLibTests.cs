@@ -42,6 +42,11 @@ namespace PDLayer.LibManage.Tests
 
             var shown = operation.GetPrograms(Programs).Single();
             Assert.Equal(("P1", "P1.zip", 1, "7.7"), (shown.ProgramName, shown.ProgramNameWithExtension, shown.Number, shown.MCUVersion));
+
+            TestLib.ScanProgram("P2");
+            File.WriteAllText(LibCommon.ScanFileConfigPath, "<broken/>");
+            operation.Reload();
+            Assert.Equal(new[] { "P1", "P2" }, Programs.Select(p => p.FileName).OrderBy(n => n));
         }
 
         [Fact]
@@ -103,10 +108,11 @@ namespace PDLayer.LibManage.Tests
             var data = new Dictionary<string, byte[]>
             {
                 { "New.ini", TestLib.ProgramIni() }, { "New.zip", TestLib.ProgramZip() },
-                { "Old.ini", Encoding.UTF8.GetBytes("{}") },
+                { "Old.ini", Encoding.UTF8.GetBytes("{}") }, { "programs/Deep.ini", TestLib.ProgramIni() },
             };
-            operation.SaveProgramData(data, new HashSet<string> { "New.ini", "Old.ini" }, LibCommon.ScanFilePath, out var written, out var skipped);
-            Assert.Equal(new[] { "New.ini" }, written);
+            operation.SaveProgramData(data, new HashSet<string> { "New.ini", "Old.ini", "programs/Deep.ini" }, LibCommon.ScanFilePath, out var written, out var skipped);
+            Assert.Equal(new[] { "New.ini", "programs/Deep.ini" }, written);
+            Assert.True(File.Exists(Scan("Deep.ini")));
             Assert.Equal(new[] { "Old.ini" }, skipped);
             Assert.NotEqual("{}", File.ReadAllText(Scan("Old.ini")));
             Assert.Equal("New", Programs.Single().FileName);

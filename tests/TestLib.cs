@@ -219,7 +219,10 @@ namespace PDLayer.LibManage.Tests
         /// An .ncp/.zlp package: a manifest naming one cabinetConfig zip per cabinet (its .rcfgx2 and a config.json
         /// with its baseInfo), and the program the cabinets run.
         /// </summary>
-        public static string CabinetPackage(string fileName, params ReceiverCard[] cabinets)
+        public static string CabinetPackage(string fileName, params ReceiverCard[] cabinets) => CabinetPackage(fileName, "", cabinets);
+
+        /// <summary>The same, with each cabinet's entries in a folder of its inner zip, beside a report.</summary>
+        public static string CabinetPackage(string fileName, string innerFolder, ReceiverCard[] cabinets)
         {
             var entries = new Dictionary<string, byte[]>
             {
@@ -230,11 +233,16 @@ namespace PDLayer.LibManage.Tests
             {
                 string name = cabinet.ConstData.CabinetConstructionInfo.FilePropertySet.Name;
                 var config = new { baseInfo = new { name = name + ".rcfgx2", CabinetConfigGuid = cabinet.CabinetConfigGuid } };
-                entries.Add(name + ".zip", Zip(new Dictionary<string, byte[]>
+                var inner = new Dictionary<string, byte[]>
                 {
-                    { name + ".rcfgx2", Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(cabinet)) },
+                    { innerFolder + name + ".rcfgx2", Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(cabinet)) },
                     { "config.json", Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(config)) },
-                }));
+                };
+                if (innerFolder != "")
+                {
+                    inner.Add(innerFolder + name + "-report.xlsx", new byte[] { 7 });
+                }
+                entries.Add(name + ".zip", Zip(inner));
             }
             var manifest = new
             {

@@ -86,7 +86,7 @@ namespace PDLayer.LibManage.ScanProvider
                                  where dic.ContainsKey(n)
                                  select n)
             {
-                var temp = System.IO.Path.Combine(dirFullName, item);
+                var temp = System.IO.Path.Combine(dirFullName, Path.GetFileName(item));
                 if (!System.IO.File.Exists(temp))
                 {
                     System.IO.File.WriteAllBytes(temp, dic[item]);

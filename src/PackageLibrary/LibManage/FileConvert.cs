@@ -141,10 +141,10 @@ namespace PDLayer.LibManage
                 baseInfo.physicalProperies.dimensions = new NcfPackageUtils.Dimensions();
                 baseInfo.physicalProperies.dimensions.width = cabinetPropert.WidthPixel;
                 baseInfo.physicalProperies.dimensions.height = cabinetPropert.HeightPixel;
-                baseInfo.physicalProperies.dimensions.horizontalPixels = (int)fileObject.VarData.Width;
-                baseInfo.physicalProperies.dimensions.verticalPixels = (int)fileObject.VarData.Height;
-                baseInfo.physicalProperies.dimensions.horizontalLDMs = (int)fileObject.VarData.ModuleCols;
-                baseInfo.physicalProperies.dimensions.verticalLDMs = (int)fileObject.VarData.ModuleRows;
+                baseInfo.physicalProperies.dimensions.horizontalPixels = (int)(fileObject.VarData?.Width ?? cabinetPropert.WidthPixel);
+                baseInfo.physicalProperies.dimensions.verticalPixels = (int)(fileObject.VarData?.Height ?? cabinetPropert.HeightPixel);
+                baseInfo.physicalProperies.dimensions.horizontalLDMs = (int)(fileObject.VarData?.ModuleCols ?? 0);
+                baseInfo.physicalProperies.dimensions.verticalLDMs = (int)(fileObject.VarData?.ModuleRows ?? 0);
                 baseInfo.physicalProperies.dimensions.PointInterval = fileObject.ConstData.CabinetConstructionInfo.PropertySet.PointSpacing.HasValue ? fileObject.ConstData.CabinetConstructionInfo.PropertySet.PointSpacing.ToString() : "0.001";
                 baseInfo.maxFrameRate = fileObject.ConstData.CabinetConstructionInfo.VsFreMax.ToString();
                 baseInfo.luminance = fileObject.ConstData.CabinetConstructionInfo.Luminance.ToString();

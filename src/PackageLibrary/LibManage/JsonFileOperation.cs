@@ -206,7 +206,7 @@ namespace PDLayer.LibManage
         public static void ModuleInfosDistinct(ref ReceiverCard card)
         {
             if (card == null) return;
-            var c = card.ConstData.CabinetConstructionInfo.ModuleInfos.GroupBy(p => p.ModulePointInfoStr);
+            var c = card.ConstData.CabinetConstructionInfo.ModuleInfos.GroupBy(p => p.ModulePointInfoStr).ToList();
             int num = 0;
             for (int i = 0; i < c.Count(); i++)
             {

@@ -147,7 +147,8 @@ namespace PDLayer.LibManage.Provider
             cabinetLibInfos = new CabinetLibInfos();
             GetCabinetFilesNew(filesName, ref cabinetLibInfos);
             UpdateWithFileId(filesName, ref cabinetLibInfos);
-            //2.2导入老箱体库数据
+            //2.2导入老箱体库数据(配置文件中已记录的老箱体先去掉)
+            cabinetLibInfos.LibList.RemoveAll(r => _oldFiles.LibList.Exists(e => e.FileID == r.FileID && e.CabinetName == r.CabinetName));
             cabinetLibInfos.LibList.AddRange(_oldFiles.LibList);
             _cFileInfo = cabinetLibInfos;
             return true;
@@ -860,7 +861,7 @@ namespace PDLayer.LibManage.Provider
                                 fileExistNum++;
                                 if (!string.IsNullOrEmpty(tempFile))
                                 {
-                                    string tempFileFullName = Path.Combine(LibCommon.DefaultCabinetLibpath, tempFile);
+                                    string tempFileFullName = Path.Combine(LibCommon.DefaultCabinetLibpath, Path.GetFileName(tempFile));
                                     File.WriteAllBytes(tempFileFullName, tempChildDictionary.FirstOrDefault(x => x.Key == tempFile).Value);
                                 }
                             }
@@ -942,7 +943,7 @@ namespace PDLayer.LibManage.Provider
                             {
                                 if (Path.GetExtension(pair.Key) == ".rcfgx2")
                                 {
-                                    string tempFullFilePath = System.IO.Path.Combine(LibCommon.NcpTempFolder, pair.Key);
+                                    string tempFullFilePath = System.IO.Path.Combine(LibCommon.NcpTempFolder, Path.GetFileName(pair.Key));
                                     if (!File.Exists(tempFullFilePath))
                                     {
                                         listImportName.Add(pair.Key);
@@ -995,7 +996,7 @@ namespace PDLayer.LibManage.Provider
                 {
                     if (overWriteOrSaveAs)
                     {
-                        string destinationFile = System.IO.Path.Combine(LibCommon.NcpTempFolder, cabinetName);
+                        string destinationFile = System.IO.Path.Combine(LibCommon.NcpTempFolder, Path.GetFileName(cabinetName));
                         File.WriteAllBytes(destinationFile, data);
                     }
                 }

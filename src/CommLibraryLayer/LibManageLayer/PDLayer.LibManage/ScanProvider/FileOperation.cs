@@ -101,6 +101,10 @@ namespace PDLayer.LibManage.ScanProvider
                     inited = true;
                 }
             }
+            if (!inited)//配置文件读取失败则按扫描到的文件创建
+            {
+                this._programFilesConfig = new ProgramFiles { LibList = tmpProgramFiles };
+            }
             //保存修改后的配置信息
             this.SaveProgramFileConfig();
         }
