@@ -48,16 +48,16 @@ namespace PDLayer.LibManage
         /// <returns>箱体文件的列表项</returns>
         public static CabinetLibInfo CabFileToCabinetLibInfo(ReceiverCard fileObject)
         {
-            CabinetBasePropertySet cabinetPropert = GetCabinetInfo(fileObject);
-            if (cabinetPropert != null)
+            CabinetBasePropertySet cabinetProperty = GetCabinetInfo(fileObject);
+            if (cabinetProperty != null)
             {
                 CabinetLibInfo cabinetLibInfo = new CabinetLibInfo();
-                cabinetLibInfo.CabinetName = cabinetPropert.Name;
-                cabinetLibInfo.ModifyTime = cabinetPropert.ModifiedTime;
-                cabinetLibInfo.CabinetType = cabinetPropert.Model;
-                cabinetLibInfo.State = cabinetPropert.Status;
-                cabinetLibInfo.NewState = cabinetPropert.NewState;
-                cabinetLibInfo.DecodeChip = ConvertDecodeChip(cabinetPropert.DecType, cabinetPropert.DecodeTypePro);
+                cabinetLibInfo.CabinetName = cabinetProperty.Name;
+                cabinetLibInfo.ModifyTime = cabinetProperty.ModifiedTime;
+                cabinetLibInfo.CabinetType = cabinetProperty.Model;
+                cabinetLibInfo.State = cabinetProperty.Status;
+                cabinetLibInfo.NewState = cabinetProperty.NewState;
+                cabinetLibInfo.DecodeChip = ConvertDecodeChip(cabinetProperty.DecType, cabinetProperty.DecodeTypePro);
                 cabinetLibInfo.Manufacturer = fileObject.ConstData.FactoryInfo.Manufacture;
                 cabinetLibInfo.FolderId = fileObject.ConstData.FactoryInfo.FolderId;
                 if (fileObject.Program != null)
@@ -66,7 +66,7 @@ namespace PDLayer.LibManage
                     cabinetLibInfo.Version = fileObject.Program.Version;
                     cabinetLibInfo.ReceiveCardType = fileObject?.Program?.IniInfo?.basicInfo?.type ?? "";
                 }
-                cabinetLibInfo.DriverChip = ConvertDrivierChip(cabinetPropert.DriverChipType, cabinetPropert.DriverTypePro);
+                cabinetLibInfo.DriverChip = ConvertDrivierChip(cabinetProperty.DriverChipType, cabinetProperty.DriverTypePro);
 
                 if (fileObject.VarData != null)
                 {
@@ -75,11 +75,11 @@ namespace PDLayer.LibManage
                 }
                 else
                 {
-                    cabinetLibInfo.Height = cabinetPropert.HeightPixel;
-                    cabinetLibInfo.Width = cabinetPropert.WidthPixel;
+                    cabinetLibInfo.Height = cabinetProperty.HeightPixel;
+                    cabinetLibInfo.Width = cabinetProperty.WidthPixel;
                 }
-                cabinetLibInfo.ScanCount = (byte)cabinetPropert.ScanType;
-                cabinetLibInfo.AmendmentNum = cabinetPropert.AmendmentNum;
+                cabinetLibInfo.ScanCount = (byte)cabinetProperty.ScanType;
+                cabinetLibInfo.AmendmentNum = cabinetProperty.AmendmentNum;
 
                 cabinetLibInfo.NCPPublishNum = fileObject.ConstData.CabinetConstructionInfo.FilePropertySet.NCPPublishNum;
 
@@ -105,11 +105,11 @@ namespace PDLayer.LibManage
         /// <returns></returns>
         public static NcfPackageUtils.BaseInfo CabFileToDimensions(ReceiverCard fileObject, List<CabinetFile> cabinetFiles)
         {
-            CabinetBasePropertySet cabinetPropert = GetCabinetInfo(fileObject);
-            if (cabinetPropert != null)
+            CabinetBasePropertySet cabinetProperty = GetCabinetInfo(fileObject);
+            if (cabinetProperty != null)
             {
                 NcfPackageUtils.BaseInfo baseInfo = new NcfPackageUtils.BaseInfo();
-                baseInfo.name = cabinetPropert.Name;
+                baseInfo.name = cabinetProperty.Name;
                 foreach (var cabinetFile in cabinetFiles)
                 {
                     if (baseInfo.name == cabinetFile.CabinetName)
@@ -130,19 +130,19 @@ namespace PDLayer.LibManage
                         baseInfo.NewStatus = cabinetFile.NewState;
                     }
                 }
-                baseInfo.icType = ConvertDrivierChip(cabinetPropert.DriverChipType, cabinetPropert.DriverTypePro);
+                baseInfo.icType = ConvertDrivierChip(cabinetProperty.DriverChipType, cabinetProperty.DriverTypePro);
                 var chipMarker = ArrayChipMarker.Instance;
                 var assignableChipInfo = chipMarker.GetDecodeChipInfo();
-                var find = assignableChipInfo.Find(p => (int)cabinetPropert.DecType == p.ChipCode && p.DecodeTypePro == cabinetPropert.DecodeTypePro);
-                baseInfo.decodeType = find == null ? cabinetPropert.DecType.ToString() : find.ChipName;
+                var find = assignableChipInfo.Find(p => (int)cabinetProperty.DecType == p.ChipCode && p.DecodeTypePro == cabinetProperty.DecodeTypePro);
+                baseInfo.decodeType = find == null ? cabinetProperty.DecType.ToString() : find.ChipName;
                 baseInfo.physicalProperies = new NcfPackageUtils.PhysicalProperies();
                 baseInfo.physicalProperies.shape = "rectangle";
                 baseInfo.physicalProperies.shapeOrientation = "symmetric";
                 baseInfo.physicalProperies.dimensions = new NcfPackageUtils.Dimensions();
-                baseInfo.physicalProperies.dimensions.width = cabinetPropert.WidthPixel;
-                baseInfo.physicalProperies.dimensions.height = cabinetPropert.HeightPixel;
-                baseInfo.physicalProperies.dimensions.horizontalPixels = (int)(fileObject.VarData?.Width ?? cabinetPropert.WidthPixel);
-                baseInfo.physicalProperies.dimensions.verticalPixels = (int)(fileObject.VarData?.Height ?? cabinetPropert.HeightPixel);
+                baseInfo.physicalProperies.dimensions.width = cabinetProperty.WidthPixel;
+                baseInfo.physicalProperies.dimensions.height = cabinetProperty.HeightPixel;
+                baseInfo.physicalProperies.dimensions.horizontalPixels = (int)(fileObject.VarData?.Width ?? cabinetProperty.WidthPixel);
+                baseInfo.physicalProperies.dimensions.verticalPixels = (int)(fileObject.VarData?.Height ?? cabinetProperty.HeightPixel);
                 baseInfo.physicalProperies.dimensions.horizontalLDMs = (int)(fileObject.VarData?.ModuleCols ?? 0);
                 baseInfo.physicalProperies.dimensions.verticalLDMs = (int)(fileObject.VarData?.ModuleRows ?? 0);
                 baseInfo.physicalProperies.dimensions.PointInterval = fileObject.ConstData.CabinetConstructionInfo.PropertySet.PointSpacing.HasValue ? fileObject.ConstData.CabinetConstructionInfo.PropertySet.PointSpacing.ToString() : "0.001";

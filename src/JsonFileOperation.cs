@@ -206,23 +206,23 @@ namespace PDLayer.LibManage
         public static void ModuleInfosDistinct(ref ReceiverCard card)
         {
             if (card == null) return;
-            var c = card.ConstData.CabinetConstructionInfo.ModuleInfos.GroupBy(p => p.ModulePointInfoStr).ToList();
-            int num = 0;
-            for (int i = 0; i < c.Count(); i++)
+            var pointInfoGroups = card.ConstData.CabinetConstructionInfo.ModuleInfos.GroupBy(p => p.ModulePointInfoStr).ToList();
+            int sameCount = 0;
+            for (int i = 0; i < pointInfoGroups.Count; i++)
             {
                 for (int j = 0; j < card.ConstData.CabinetConstructionInfo.ModuleInfos.Length; j++)
                 {
-                    if (card.ConstData.CabinetConstructionInfo.ModuleInfos[j].ModulePointInfoStr != "" && card.ConstData.CabinetConstructionInfo.ModuleInfos[j].ModulePointInfoStr == c.ToList()[i].Key)
+                    if (card.ConstData.CabinetConstructionInfo.ModuleInfos[j].ModulePointInfoStr != "" && card.ConstData.CabinetConstructionInfo.ModuleInfos[j].ModulePointInfoStr == pointInfoGroups[i].Key)
                     {
                         card.ConstData.CabinetConstructionInfo.ModuleInfos[j].ModuleTypeId = i;
-                        if (num > 0)
+                        if (sameCount > 0)
                         {
                             card.ConstData.CabinetConstructionInfo.ModuleInfos[j].ModulePointInfoStr = "";
                         }
-                        num++;
+                        sameCount++;
                     }
                 }
-                num = 0;
+                sameCount = 0;
             }
         }
         public static void SaveReceiverCard<T>(T config)
@@ -292,10 +292,10 @@ namespace PDLayer.LibManage
         {
             using (FileStream fileData = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
             {
-                using (StreamWriter reader = new StreamWriter(fileData, System.Text.Encoding.UTF8))
+                using (StreamWriter writer = new StreamWriter(fileData, System.Text.Encoding.UTF8))
                 {
 
-                    reader.WriteLine(jsonStr);
+                    writer.WriteLine(jsonStr);
                 }
             }
         }

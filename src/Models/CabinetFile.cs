@@ -147,17 +147,17 @@ namespace PDLayer.LibManage.Models
         {
             get
             {
-                return myVar;
+                return _FPGANote;
             }
             set
             {
-                myVar = value;
+                _FPGANote = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(FPGANote)));
             }
         }
 
         private byte amendmentNum;
-        private string myVar;
+        private string _FPGANote;
 
         public byte AmendmentNum
         {

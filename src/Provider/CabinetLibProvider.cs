@@ -675,11 +675,11 @@ namespace PDLayer.LibManage.Provider
             if (dic.Count > 0)
             {
                 cabinetLibFile = new CabinetLibFile();
-                string mannifest = "manifest.json";
+                string manifest = "manifest.json";
                 List<string> fileList = new List<string>();
-                if (dic.ContainsKey(mannifest))
+                if (dic.ContainsKey(manifest))
                 {
-                    NcfPackageUtils.NcfPackageRoot root = JsonUtils.ToObject<NcfPackageUtils.NcfPackageRoot>(System.Text.Encoding.UTF8.GetString(dic[mannifest]));
+                    NcfPackageUtils.NcfPackageRoot root = JsonUtils.ToObject<NcfPackageUtils.NcfPackageRoot>(System.Text.Encoding.UTF8.GetString(dic[manifest]));
                     if (root != null && root.cabinetPackage != null && root.cabinetPackage.files != null)
                     {
                         fileList.AddRange(root.cabinetPackage.files.Where(t => t.type == "cabinetConfig").Select(t => t.file));
@@ -733,11 +733,11 @@ namespace PDLayer.LibManage.Provider
             CabinetImportParams importParams = new CabinetImportParams();
             byte[] data = File.ReadAllBytes(ncfFileName);
             Dictionary<string, byte[]> dic = NcfPackageUtils.DecompressionData(data, isNcp);
-            int id = ImportNcfFiles(dic, isNcp, ref importParams,ref i,ref res, folderId);
+            int importedNum = ImportNcfFiles(dic, isNcp, ref importParams,ref i,ref res, folderId);
             dicSameName = importParams.DicSameName;
             listImportScanSuccess = importParams.ListImportScanSuccess;
             importParams = null;
-            return id;
+            return importedNum;
         }
 
         /// <summary>
@@ -768,12 +768,12 @@ namespace PDLayer.LibManage.Provider
                     noReceiveCardFiles.Add(item.Key);
                 }
             }
-            string mannifest = "manifest.json";
+            string manifest = "manifest.json";
             List<string> fileList = new List<string>();
             NcfPackageUtils.NcfPackageRoot root = null;
-            if (dic.ContainsKey(mannifest))
+            if (dic.ContainsKey(manifest))
             {
-                root = JsonUtils.ToObject<NcfPackageUtils.NcfPackageRoot>(System.Text.Encoding.UTF8.GetString(dic[mannifest]));
+                root = JsonUtils.ToObject<NcfPackageUtils.NcfPackageRoot>(System.Text.Encoding.UTF8.GetString(dic[manifest]));
                 if (root != null && root.cabinetPackage != null && root.cabinetPackage.files != null)
                 {
                     fileList.AddRange(root.cabinetPackage.files.Where(t => t.type == "cabinetConfig").Select(t => t.file));
@@ -917,11 +917,11 @@ namespace PDLayer.LibManage.Provider
             {
                 return false;
             }
-            string mannifest = "manifest.json";
+            string manifest = "manifest.json";
             List<string> fileList = new List<string>();
-            if (dic.ContainsKey(mannifest))
+            if (dic.ContainsKey(manifest))
             {
-                NcfPackageUtils.NcfPackageRoot root = JsonUtils.ToObject<NcfPackageUtils.NcfPackageRoot>(System.Text.Encoding.UTF8.GetString(dic[mannifest]));
+                NcfPackageUtils.NcfPackageRoot root = JsonUtils.ToObject<NcfPackageUtils.NcfPackageRoot>(System.Text.Encoding.UTF8.GetString(dic[manifest]));
                 packName = root.cabinetPackage.description.packName;
 
                 if (root != null && root.cabinetPackage != null && root.cabinetPackage.files != null)
@@ -1043,7 +1043,7 @@ namespace PDLayer.LibManage.Provider
         /// <returns></returns>
         public static bool ExportNcf(List<string> fileNames, string outFilePath)
         {
-            List<NcfFileUtils.FileListItem> dict = new List<NcfFileUtils.FileListItem>();
+            List<NcfFileUtils.FileListItem> fileItems = new List<NcfFileUtils.FileListItem>();
             LibCommon.ClearTempFile();
             foreach (var item in fileNames)
             {
@@ -1066,7 +1066,7 @@ namespace PDLayer.LibManage.Provider
             {
                 foreach (var fileName in tmps)
                 {
-                    dict.Add(new NcfFileUtils.FileListItem()
+                    fileItems.Add(new NcfFileUtils.FileListItem()
                     {
                         filename = Path.GetFileName(fileName),
                         fileFullName = fileName,
@@ -1074,7 +1074,7 @@ namespace PDLayer.LibManage.Provider
                         version = ""
                     });
                 }
-                Nova.SampleFrameWork.Utilities.NcfFileUtils.WriteToNcf(dict, outFilePath);
+                Nova.SampleFrameWork.Utilities.NcfFileUtils.WriteToNcf(fileItems, outFilePath);
                 LibCommon.ClearTempFile();
                 return true;
             }

@@ -1074,9 +1074,9 @@ namespace PDLayer.LibManage.Provider
                     List<LEDModuleObject> listAll = new List<LEDModuleObject>();
                     foreach (string fileSrcPath in openFileDialog.FileNames)
                     {
-                        ModuleLibProvider.ImportLib(fileSrcPath, out List<LEDModuleObject> list, out int num1, out int num2);
-                        numErr += num1;
-                        numSuccess += num2;
+                        ModuleLibProvider.ImportLib(fileSrcPath, out List<LEDModuleObject> list, out int fileErr, out int fileSuccess);
+                        numErr += fileErr;
+                        numSuccess += fileSuccess;
                         listAll.AddRange(list);
                     }
                     rst = listAll;

@@ -33,8 +33,8 @@ namespace PDLayer.LibManage.ScanProvider
         }
         private void DelMemoryByFilePath(string filePath)
         {
-            string fileNmae = Path.GetFileNameWithoutExtension(filePath);
-            ProgramFile lib = this.ScanFiles.Find(c => c.FileName == fileNmae);
+            string fileName = Path.GetFileNameWithoutExtension(filePath);
+            ProgramFile lib = this.ScanFiles.Find(c => c.FileName == fileName);
             if (lib != null)
             {
                 this.ScanFiles.Remove(lib);

@@ -82,17 +82,17 @@ namespace PDLayer.LibManage.ScanProvider
                     var all = this._programFilesConfig.LibList;
                     foreach (var lib in all)
                     {
-                        var x = tmpProgramFiles.FirstOrDefault(f => f.FileName == lib.FileName);
+                        var scanned = tmpProgramFiles.FirstOrDefault(f => f.FileName == lib.FileName);
 
-                        if (x == null) 
+                        if (scanned == null) 
                             continue;
-                        lib.IniInfo = x.IniInfo;
-                        lib.ChipSupports = x.ChipSupports;
-                        lib.MCUVersion = x.MCUVersion;
-                        lib.MCUNote = x.MCUNote;
-                        lib.FPGAVersion = x.FPGAVersion;
-                        lib.FPGANote = x.FPGANote;
-                        lib.FileTypeStr = x.FileTypeStr;
+                        lib.IniInfo = scanned.IniInfo;
+                        lib.ChipSupports = scanned.ChipSupports;
+                        lib.MCUVersion = scanned.MCUVersion;
+                        lib.MCUNote = scanned.MCUNote;
+                        lib.FPGAVersion = scanned.FPGAVersion;
+                        lib.FPGANote = scanned.FPGANote;
+                        lib.FileTypeStr = scanned.FileTypeStr;
                     }
                 }
                 else//没有配置文件则创建一个
@@ -188,17 +188,17 @@ namespace PDLayer.LibManage.ScanProvider
                     }
                     DataPackage dataPackage = new DataPackage();
                     XmlHelper.DeSerializeData(configXmlFile, ref dataPackage);
-                    foreach (var FileConfigInfoItem in dataPackage.FileConfigInfoList)
+                    foreach (var configInfo in dataPackage.FileConfigInfoList)
                     {
-                        if (FileConfigInfoItem.FileLabel.Equals("MCU"))
+                        if (configInfo.FileLabel.Equals("MCU"))
                         {
-                              lib.MCUVersion = FileConfigInfoItem.Version;
-                              lib.MCUNote = FileConfigInfoItem.Remark;
+                              lib.MCUVersion = configInfo.Version;
+                              lib.MCUNote = configInfo.Remark;
                         }
-                        if (FileConfigInfoItem.FileLabel.Equals("FPGA"))
+                        if (configInfo.FileLabel.Equals("FPGA"))
                         {
-                             lib.FPGAVersion = FileConfigInfoItem.Version;
-                             lib.FPGANote = FileConfigInfoItem.Remark;
+                             lib.FPGAVersion = configInfo.Version;
+                             lib.FPGANote = configInfo.Remark;
                         }
                     }
                 }

@@ -32,14 +32,14 @@ namespace PDLayer.LibManage.ScanProvider
             {
                 Folders = new TreeViewModel { Name="All",Id="0"};
                 //添加一个文件夹
-                var FolderOne = new TreeViewModel();
+                var newFolder = new TreeViewModel();
                 //程序文件UUID
                 Folders.Id = Guid.NewGuid().ToString();
                 
                 //向文件下添加名为新文件夹的子文件夹
-                FolderOne.Name = LangStrResource.ModeBase.GetLangStrEx("新建文件夹", "folder_NewFolder");
-                FolderOne.Id = Guid.NewGuid().ToString();
-                Folders.Children.Add(FolderOne);
+                newFolder.Name = LangStrResource.ModeBase.GetLangStrEx("新建文件夹", "folder_NewFolder");
+                newFolder.Id = Guid.NewGuid().ToString();
+                Folders.Children.Add(newFolder);
                 this.SaveProgramFileFolderConfig();
             }
         }

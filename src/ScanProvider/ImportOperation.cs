@@ -95,8 +95,8 @@ namespace PDLayer.LibManage.ScanProvider
                 if (Path.GetExtension(files[i]) == LibCommon.ProgramExtension)
                 {
                     bool isValidImage = false;
-                    byte[] decompressedBytes = File.ReadAllBytes(files[i]);
-                    List<string> namelist = ZipUtils.DecompressionData(decompressedBytes).Keys.ToList();
+                    byte[] imageBytes = File.ReadAllBytes(files[i]);
+                    List<string> namelist = ZipUtils.DecompressionData(imageBytes).Keys.ToList();
                     if (namelist.Count > 1)
                     {
                         namelist = namelist.FindAll(c => Path.GetExtension(c) == ".ini" || Path.GetExtension(c) == ".zip");                      
@@ -131,9 +131,9 @@ namespace PDLayer.LibManage.ScanProvider
                 if (Path.GetExtension(files[i]) == LibCommon.ZipExtension)
                 {
 
-                    string Inifolder = Path.Combine(ApplicationConstants.PROGRAM_IMPORT_FOLDER, Path.GetFileNameWithoutExtension(files[i]));
-                    string[] iniFile1 = Directory.GetFiles(Inifolder);
-                    string inifile = Path.GetFileNameWithoutExtension(iniFile1.AsEnumerable().FirstOrDefault(r => r.EndsWith(".ini")));
+                    string iniFolder = Path.Combine(ApplicationConstants.PROGRAM_IMPORT_FOLDER, Path.GetFileNameWithoutExtension(files[i]));
+                    string[] iniFiles = Directory.GetFiles(iniFolder);
+                    string inifile = Path.GetFileNameWithoutExtension(iniFiles.AsEnumerable().FirstOrDefault(r => r.EndsWith(".ini")));
                     bool isValidImage = false;
                     isValidImage = ImportZip(files, dicNoRepeat, listRepeat, list, i, inifile, isValidImage);
                 }
@@ -236,10 +236,10 @@ namespace PDLayer.LibManage.ScanProvider
             }
             else
             {               
-                string Inifolder = Path.Combine(ApplicationConstants.PROGRAM_IMPORT_FOLDER, Path.GetFileNameWithoutExtension(imageFilePath));
-                string[] iniFile = Directory.GetFiles(Inifolder);
+                string iniFolder = Path.Combine(ApplicationConstants.PROGRAM_IMPORT_FOLDER, Path.GetFileNameWithoutExtension(imageFilePath));
+                string[] iniFiles = Directory.GetFiles(iniFolder);
                 
-                var inifile = iniFile.AsEnumerable().FirstOrDefault(r => r.EndsWith(".ini"));
+                var inifile = iniFiles.AsEnumerable().FirstOrDefault(r => r.EndsWith(".ini"));
                 File.Copy(inifile, LibCommon.TempFolder + Path.GetFileName(inifile),true);
                 File.Copy(imageFilePath, LibCommon.TempFolder + Path.GetFileNameWithoutExtension(inifile) + ".zip");
                 success = true;
@@ -369,8 +369,8 @@ namespace PDLayer.LibManage.ScanProvider
             imageRealName = "";
             if (Path.GetExtension(file) == LibCommon.ProgramExtension)
             {
-                byte[] decompressedBytes = File.ReadAllBytes(file);
-                List<string> namelist = ZipUtils.DecompressionData(decompressedBytes).Keys.ToList();
+                byte[] imageBytes = File.ReadAllBytes(file);
+                List<string> namelist = ZipUtils.DecompressionData(imageBytes).Keys.ToList();
                 if (namelist.Count == 2)
                 {
                     if (Path.GetFileNameWithoutExtension(namelist[0]) == Path.GetFileNameWithoutExtension(namelist[1]))
@@ -388,14 +388,14 @@ namespace PDLayer.LibManage.ScanProvider
 
             if (Path.GetExtension(file) == LibCommon.ZipExtension)
             {
-                string Inifolder = Path.Combine(ApplicationConstants.PROGRAM_IMPORT_FOLDER, Path.GetFileNameWithoutExtension(file));
-                string[] iniFile1 = Directory.GetFiles(Inifolder);
-                string inifile = Path.GetFileNameWithoutExtension(iniFile1.AsEnumerable().FirstOrDefault(r => r.EndsWith("ini")));
+                string iniFolder = Path.Combine(ApplicationConstants.PROGRAM_IMPORT_FOLDER, Path.GetFileNameWithoutExtension(file));
+                string[] iniFiles = Directory.GetFiles(iniFolder);
+                string inifile = Path.GetFileNameWithoutExtension(iniFiles.AsEnumerable().FirstOrDefault(r => r.EndsWith("ini")));
                 imageRealName = inifile;
             }
 
-            string ImagePath = Path.Combine(LibCommon.ScanFilePath, imageRealName+".ini");
-            return File.Exists(ImagePath);
+            string iniPath = Path.Combine(LibCommon.ScanFilePath, imageRealName+".ini");
+            return File.Exists(iniPath);
         }
     }
 }

@@ -86,10 +86,10 @@ namespace PDLayer.LibManage.ScanProvider
                                  where dic.ContainsKey(n)
                                  select n)
             {
-                var temp = System.IO.Path.Combine(dirFullName, Path.GetFileName(item));
-                if (!System.IO.File.Exists(temp))
+                var iniFullName = System.IO.Path.Combine(dirFullName, Path.GetFileName(item));
+                if (!System.IO.File.Exists(iniFullName))
                 {
-                    System.IO.File.WriteAllBytes(temp, dic[item]);
+                    System.IO.File.WriteAllBytes(iniFullName, dic[item]);
                     listImportSuccess.Add(item);
                 }
                 else
@@ -105,7 +105,7 @@ namespace PDLayer.LibManage.ScanProvider
 					var programFile = fileOp.ScanFiles.FirstOrDefault(f => f.FilePath.Contains(fileSameNameIni));
                     string folderId = programFile?.FolderId ?? FolderOp.Folders.Children.ElementAtOrDefault(0)?.Id;
 					string remark = programFile?.Remark ?? "";
-					importOp.AddProgramFile(ImportZip, IniOperation.GetIniInfo(temp));
+					importOp.AddProgramFile(ImportZip, IniOperation.GetIniInfo(iniFullName));
 				}
 				
             }
