@@ -264,7 +264,7 @@ namespace PDLayer.LibManage
             {
                 using (StreamReader reader = new StreamReader(fs, System.Text.Encoding.UTF8))
                 {
-                    jsonStr = reader.ReadToEnd().ToString();
+                    jsonStr = reader.ReadToEnd();
                     reader.Dispose();
                 }
                 fs.Dispose();
@@ -279,9 +279,7 @@ namespace PDLayer.LibManage
         /// <returns></returns>
         public static string GetJsonFile(byte[] data)
         {
-            string jsonStr = string.Empty;
-            jsonStr = Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
-            return jsonStr;
+            return Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
         }
         /// <summary>将字符串写入到文件
         /// 

@@ -4,8 +4,6 @@ namespace PDLayer.LibManage
     using System;
     using System.IO;
 
-    using LocalXmlOperation = PDLayer.LibManage.XmlOperation;
-
     public class LibFileConfig
     { 
         private static readonly object syncRoot = new object();
@@ -39,7 +37,7 @@ namespace PDLayer.LibManage
             string libFilePath = _libFilePath;
             if (File.Exists(libFilePath))
             {
-                if (LocalXmlOperation.LoadConfigFile<LibraryInfo>(libFilePath, ref libInfo))
+                if (XmlOperation.LoadConfigFile<LibraryInfo>(libFilePath, ref libInfo))
                 {
                     if (!File.Exists(this.libInfo.CabinetByIdXMLConfig))
                     {
@@ -75,7 +73,7 @@ namespace PDLayer.LibManage
 
         private bool InitLibInfo(string path, LibraryInfo libInfo)
         {
-            if (LocalXmlOperation.SaveConfigFile<LibraryInfo>(path, libInfo))
+            if (XmlOperation.SaveConfigFile<LibraryInfo>(path, libInfo))
             {
                 if (this.InitLib<CabinetLibInfos>(libInfo.CabinetByIdXMLConfig, new CabinetLibInfos()) &&
                     this.InitLib<CabinetLibInfos>(libInfo.CabinetXMLConfig, new CabinetLibInfos()) &&
@@ -105,7 +103,7 @@ namespace PDLayer.LibManage
             {
                 LogHelper.WriteLog(new MsgInfo() { Content = $"{xmlpath}初始化异常 {ex.Message}" });
             }
-            return LocalXmlOperation.SaveConfigFile<T>(xmlpath, lib);
+            return XmlOperation.SaveConfigFile<T>(xmlpath, lib);
         }
 
         public LibraryInfo GetFileConfig()
@@ -120,7 +118,7 @@ namespace PDLayer.LibManage
 
         public bool SaveLibConfigFile()
         {
-            return LocalXmlOperation.SaveConfigFile<LibraryInfo>(_libFilePath, this.libInfo);
+            return XmlOperation.SaveConfigFile<LibraryInfo>(_libFilePath, this.libInfo);
         }
 
 

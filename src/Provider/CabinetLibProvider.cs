@@ -670,8 +670,7 @@ namespace PDLayer.LibManage.Provider
             CabinetLibFile cabinetLibFile = null;
             int fileNum = 0;
             string version = "";
-            byte[] data = fileData;
-            Dictionary<string, byte[]> dic = NcfPackageUtils.DecompressionData(data, isNcp);
+            Dictionary<string, byte[]> dic = NcfPackageUtils.DecompressionData(fileData, isNcp);
             if (dic.Count > 0)
             {
                 cabinetLibFile = new CabinetLibFile();
@@ -1143,7 +1142,7 @@ namespace PDLayer.LibManage.Provider
 
                 CabinetLibInfo cabinet = new CabinetLibInfo();
                 cabinetinfo.CopyTo(cabinet);
-                UpdateReceiveCardType(cabinet, fileInfo as ReceiverCard);
+                UpdateReceiveCardType(cabinet, receiverCard);
                 if (overWrite)
                 {
                     bool rc = FindItemToCabinetLibInfosUpdate(cabinet);
@@ -1189,7 +1188,7 @@ namespace PDLayer.LibManage.Provider
 
             string fullFile = GetFullFileNameByCabinetId(fileID);
 
-            if ((file as ReceiverCard).Scanboard02Info.IsIrRegularNew)
+            if (receiverCard.Scanboard02Info.IsIrRegularNew)
             {
                 cabinetInfo.IsIrRegular = true;
             }
@@ -1269,7 +1268,7 @@ namespace PDLayer.LibManage.Provider
         {
             try
             {
-                if (receiverCard != null && receiverCard.Program != null && receiverCard != null)
+                if (receiverCard != null && receiverCard.Program != null)
                 {
                     Nova.SampleFrameWork.Utilities.ScanCardIni scanCardIni =
                        FileConvert.ToObject<Nova.SampleFrameWork.Utilities.ScanCardIni>(Nova.DMLayer.Object.JsonFileOperation.GetJsonFromFile(receiverCard.Program.ProgramIniFilePath));
@@ -1279,7 +1278,7 @@ namespace PDLayer.LibManage.Provider
                     }
                     cabinet.ProgramName = receiverCard.Program.ProgramName;
                     cabinet.FileID = FileIdHelper.ToHexStrFromByte(receiverCard.CabinetConfigGuid);
-                    cabinet.Version = receiverCard.Program.Version.TrimStart(new char[] { 'V', 'v' }); ;
+                    cabinet.Version = receiverCard.Program.Version.TrimStart(new char[] { 'V', 'v' });
                     cabinet.Manufacturer = receiverCard.ConstData.FactoryInfo.Manufacture;
                     cabinet.MCUNote = receiverCard.Program.MCUNote;
                     cabinet.MCUVersion = receiverCard.Program.MCUVersion;
@@ -1528,8 +1527,7 @@ namespace PDLayer.LibManage.Provider
                     return null;
                 }
                 string configInfo = Encoding.UTF8.GetString(configFileData);
-                var ss = Newtonsoft.Json.JsonConvert.DeserializeObject<NcfPackageUtils.CfgRoot>(configInfo);
-                return ss;
+                return Newtonsoft.Json.JsonConvert.DeserializeObject<NcfPackageUtils.CfgRoot>(configInfo);
             }
             catch (Exception ex)
             {

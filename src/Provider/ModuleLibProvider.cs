@@ -133,7 +133,7 @@ namespace PDLayer.LibManage.Provider
                 LEDModuleObject ledModuleFile = null;
                 if (JsonFileOperation.LoadConfigFile<LEDModuleObject>(GetFullFileName(fileName), ref ledModuleFile))
                 {
-                    if (ledModuleFile == null || ledModuleFile == null)
+                    if (ledModuleFile == null)
                     {
                         File.Delete(GetFullFileName(fileName));
                         continue;

@@ -79,8 +79,7 @@ namespace PDLayer.LibManage.ScanProvider
                     }
 
                     //根据扫描到的信息，更新所有信息
-                    var all = this._programFilesConfig.LibList;
-                    foreach (var lib in all)
+                    foreach (var lib in this._programFilesConfig.LibList)
                     {
                         var scanned = tmpProgramFiles.FirstOrDefault(f => f.FileName == lib.FileName);
 
@@ -272,13 +271,11 @@ namespace PDLayer.LibManage.ScanProvider
                 {
                     {
                         //读取标记节目内容
-                        var xmlPath = LibCommon.UpdateCfgXMLFile;
-                        var xdoc = XDocument.Load(xmlPath);
+                        var xdoc = XDocument.Load(LibCommon.UpdateCfgXMLFile);
                         var xelem = xdoc.Descendants("select").FirstOrDefault();
                         if (xelem != null)
                         {
-                            var value = xelem.Value;
-                            this.MarkProgram = value;
+                            this.MarkProgram = xelem.Value;
                         }
                         else
                         {

@@ -134,8 +134,7 @@ namespace PDLayer.LibManage.ScanProvider
                     string iniFolder = Path.Combine(ApplicationConstants.PROGRAM_IMPORT_FOLDER, Path.GetFileNameWithoutExtension(files[i]));
                     string[] iniFiles = Directory.GetFiles(iniFolder);
                     string inifile = Path.GetFileNameWithoutExtension(iniFiles.AsEnumerable().FirstOrDefault(r => r.EndsWith(".ini")));
-                    bool isValidImage = false;
-                    isValidImage = ImportZip(files, dicNoRepeat, listRepeat, list, i, inifile, isValidImage);
+                    ImportZip(files, dicNoRepeat, listRepeat, list, i, inifile, false);
                 }
             }
 
@@ -186,8 +185,7 @@ namespace PDLayer.LibManage.ScanProvider
 
         private static bool ImportZip(string[] files, Dictionary<string, string> dicNoRepeat, List<string> listRepeat, List<string> listFailed, int i, string inifile, bool isValidImage)
         {
-            List<string> namelist;
-            namelist = new List<string> { inifile + ".zip", inifile + ".ini" };
+            List<string> namelist = new List<string> { inifile + ".zip", inifile + ".ini" };
             
             namelist = namelist.FindAll(c => Path.GetExtension(c) == ".ini" || Path.GetExtension(c) == ".zip");
             if (namelist.Count == 2)
@@ -290,13 +288,12 @@ namespace PDLayer.LibManage.ScanProvider
             ProgramFile program = new ProgramFile();
             program.Number = this.ScanFiles.Count + 1;
             program.FileName = fileName;
-            program.FileTypeStr = ModeBase.GetLangStrEx("接收卡程序", "CabinetStr_ReceiveCarePro"); ;
+            program.FileTypeStr = ModeBase.GetLangStrEx("接收卡程序", "CabinetStr_ReceiveCarePro");
             program.FileType = ProgramFileType.SCANBOARD;
             program.FilePath = filePath;
             program.FileIniPath = Path.GetDirectoryName(filePath) + "\\" + program.FileName + LibCommon.IniExtension;
             program.IniInfo = scanIni;
             program.FileModel = scanIni.basicInfo.type;
-            program.FileType = ProgramFileType.SCANBOARD;
             program.Version = scanIni.data.dataVersion;
             program.ModifyTime = string.IsNullOrWhiteSpace(scanIni.time)? Directory.GetLastWriteTime(filePath).ToString("yyyy-MM-dd HH:mm:ss") : scanIni.time;
 
