@@ -706,7 +706,7 @@ namespace PDLayer.LibManage.Provider
                             {
                                 foreach (KeyValuePair<string, byte[]> pair in tempChildDictionary)
                                 {
-                                    if (Path.GetExtension(pair.Key) == ".rcfgx2")
+                                    if (Path.GetExtension(pair.Key) == LibCommon.CabinetExtension)
                                     {
                                         fileNum++;
                                     }
@@ -754,7 +754,7 @@ namespace PDLayer.LibManage.Provider
             //筛选箱子和机柜文件
             var noReceiveCardFiles = new HashSet<string>();
             var receiveCardDicFiles = new HashSet<string>();
-            var iniDicFiles = dic.Where(item => Path.GetExtension(item.Key) == ".ini").ToList();
+            var iniDicFiles = dic.Where(item => Path.GetExtension(item.Key) == LibCommon.IniExtension).ToList();
             foreach (var item in iniDicFiles)
             {
                 var content = Encoding.UTF8.GetString(item.Value);
@@ -823,7 +823,7 @@ namespace PDLayer.LibManage.Provider
 
                             string tempFile =
                                 (tempChildDictionary.Keys.FirstOrDefault(x =>
-                                (x.Contains(tempName) || x.Contains(guid)) && Path.GetExtension(x) != LibCommon.CabinetExtension && Path.GetExtension(x) != ".bin")) ?? string.Empty;
+                                (x.Contains(tempName) || x.Contains(guid)) && Path.GetExtension(x) != LibCommon.CabinetExtension && Path.GetExtension(x) != LibCommon.BinExtension)) ?? string.Empty;
                             //自动导入箱体对象
                             ReceiverCard card = null;
                             GetCabinetObject(cabinetFile.Value, ref card);
@@ -940,7 +940,7 @@ namespace PDLayer.LibManage.Provider
                         {
                             foreach (KeyValuePair<string, byte[]> pair in tempChildDictionary)
                             {
-                                if (Path.GetExtension(pair.Key) == ".rcfgx2")
+                                if (Path.GetExtension(pair.Key) == LibCommon.CabinetExtension)
                                 {
                                     string tempFullFilePath = System.IO.Path.Combine(LibCommon.NcpTempFolder, Path.GetFileName(pair.Key));
                                     if (!File.Exists(tempFullFilePath))
@@ -952,7 +952,7 @@ namespace PDLayer.LibManage.Provider
                                             item.FromModulePointInfoStr(null);//安装后要计算
                                         }
                                         string key = Path.GetFileNameWithoutExtension(pair.Key);
-                                        var binFile = tempChildDictionary.Where(t => Path.GetExtension(t.Key) == ".bin" || Path.GetExtension(t.Key) == ".tlvBin").Select(t => t.Value).ToList();
+                                        var binFile = tempChildDictionary.Where(t => Path.GetExtension(t.Key) == LibCommon.BinExtension || Path.GetExtension(t.Key) == ".tlvBin").Select(t => t.Value).ToList();
                                         if (binFile.Count > 0)
                                         {
                                             receiverCard.Bin = binFile[0];

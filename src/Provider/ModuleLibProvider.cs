@@ -341,7 +341,7 @@ namespace PDLayer.LibManage.Provider
         {
             for (int i = 0; i < fileInformation.Count; i++)
             {
-                if (fileInformation[i].FileSuffix != ".module")
+                if (fileInformation[i].FileSuffix != LibCommon.LCTModuleExtension)
                 {
                     continue;
                 }
@@ -389,14 +389,14 @@ namespace PDLayer.LibManage.Provider
             int rst = 0;
             LibCommon.ClearTempFile();
             #region
-            if (Path.GetExtension(filePath) == ".module")
+            if (Path.GetExtension(filePath) == LibCommon.LCTModuleExtension)
             {
                 List<FileInformation> fileInformation = LibCommon.GetFileInfo(new string[] { filePath });
                 List<FileInformation> listInfoSame = new List<FileInformation>();
                 ImportFileNames.Clear();
                 for (int i = 0; i < fileInformation.Count; i++)
                 {
-                    if (fileInformation[i].FileSuffix == ".module")
+                    if (fileInformation[i].FileSuffix == LibCommon.LCTModuleExtension)
                     {
                         LEDModuleObject libFile = new LEDModuleObject();
                         if (!ModuleXml.DeserializeXml(filePath, ref libFile))
@@ -544,13 +544,13 @@ namespace PDLayer.LibManage.Provider
             int rst = 0;
             LibCommon.ClearTempFile();
             #region
-            if (Path.GetExtension(filePath) == ".module")
+            if (Path.GetExtension(filePath) == LibCommon.LCTModuleExtension)
             {
                 List<FileInformation> fileInformation = LibCommon.GetFileInfo(new string[] { filePath });
                 ImportFileNames.Clear();
                 for (int i = 0; i < fileInformation.Count; i++)
                 {
-                    if (fileInformation[i].FileSuffix != ".module")
+                    if (fileInformation[i].FileSuffix != LibCommon.LCTModuleExtension)
                     {
                         numError++;
                         continue;

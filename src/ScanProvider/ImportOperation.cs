@@ -99,7 +99,7 @@ namespace PDLayer.LibManage.ScanProvider
                     List<string> namelist = ZipUtils.DecompressionData(imageBytes).Keys.ToList();
                     if (namelist.Count > 1)
                     {
-                        namelist = namelist.FindAll(c => Path.GetExtension(c) == ".ini" || Path.GetExtension(c) == ".zip");                      
+                        namelist = namelist.FindAll(c => Path.GetExtension(c) == LibCommon.IniExtension || Path.GetExtension(c) == LibCommon.ZipExtension);                      
                         if (namelist.Count == 2)
                         {
                             if (Path.GetFileNameWithoutExtension(namelist[0]) == Path.GetFileNameWithoutExtension(namelist[1]))
@@ -107,7 +107,7 @@ namespace PDLayer.LibManage.ScanProvider
                                 string name = Path.GetFileNameWithoutExtension(namelist[0]);
                                 string extension1 = Path.GetExtension(namelist[0]);
                                 string extension2 = Path.GetExtension(namelist[1]);
-                                if ((extension1 == ".zip" && extension2 == ".ini") || (extension2 == ".zip" && extension1 == ".ini"))
+                                if ((extension1 == LibCommon.ZipExtension && extension2 == LibCommon.IniExtension) || (extension2 == LibCommon.ZipExtension && extension1 == LibCommon.IniExtension))
                                 {
                                     if (dicNoRepeat.ContainsKey(name))
                                     { 
@@ -133,7 +133,7 @@ namespace PDLayer.LibManage.ScanProvider
 
                     string iniFolder = Path.Combine(ApplicationConstants.PROGRAM_IMPORT_FOLDER, Path.GetFileNameWithoutExtension(files[i]));
                     string[] iniFiles = Directory.GetFiles(iniFolder);
-                    string inifile = Path.GetFileNameWithoutExtension(iniFiles.AsEnumerable().FirstOrDefault(r => r.EndsWith(".ini")));
+                    string inifile = Path.GetFileNameWithoutExtension(iniFiles.AsEnumerable().FirstOrDefault(r => r.EndsWith(LibCommon.IniExtension)));
                     ImportZip(files, dicNoRepeat, listRepeat, list, i, inifile, false);
                 }
             }
@@ -185,9 +185,9 @@ namespace PDLayer.LibManage.ScanProvider
 
         private static bool ImportZip(string[] files, Dictionary<string, string> dicNoRepeat, List<string> listRepeat, List<string> listFailed, int i, string inifile, bool isValidImage)
         {
-            List<string> namelist = new List<string> { inifile + ".zip", inifile + ".ini" };
+            List<string> namelist = new List<string> { inifile + LibCommon.ZipExtension, inifile + LibCommon.IniExtension };
             
-            namelist = namelist.FindAll(c => Path.GetExtension(c) == ".ini" || Path.GetExtension(c) == ".zip");
+            namelist = namelist.FindAll(c => Path.GetExtension(c) == LibCommon.IniExtension || Path.GetExtension(c) == LibCommon.ZipExtension);
             if (namelist.Count == 2)
             {
                 if (Path.GetFileNameWithoutExtension(namelist[0]) == Path.GetFileNameWithoutExtension(namelist[1]))
@@ -195,7 +195,7 @@ namespace PDLayer.LibManage.ScanProvider
                     string name = Path.GetFileNameWithoutExtension(namelist[0]);
                     string extension1 = Path.GetExtension(namelist[0]);
                     string extension2 = Path.GetExtension(namelist[1]);
-                    if ((extension1 == ".zip" && extension2 == ".ini") || (extension2 == ".zip" && extension1 == ".ini"))
+                    if ((extension1 == LibCommon.ZipExtension && extension2 == LibCommon.IniExtension) || (extension2 == LibCommon.ZipExtension && extension1 == LibCommon.IniExtension))
                     {
                         if (dicNoRepeat.ContainsKey(name))
                         {
@@ -228,7 +228,7 @@ namespace PDLayer.LibManage.ScanProvider
             LibCommon.ClearTempFile();
             bool success = false;
 
-            if (imageFilePath.EndsWith(".image"))
+            if (imageFilePath.EndsWith(LibCommon.ProgramExtension))
             {
                 success = ZipOpreration.DecompressFile(imageFilePath, LibCommon.TempFolder);
             }
@@ -237,9 +237,9 @@ namespace PDLayer.LibManage.ScanProvider
                 string iniFolder = Path.Combine(ApplicationConstants.PROGRAM_IMPORT_FOLDER, Path.GetFileNameWithoutExtension(imageFilePath));
                 string[] iniFiles = Directory.GetFiles(iniFolder);
                 
-                var inifile = iniFiles.AsEnumerable().FirstOrDefault(r => r.EndsWith(".ini"));
+                var inifile = iniFiles.AsEnumerable().FirstOrDefault(r => r.EndsWith(LibCommon.IniExtension));
                 File.Copy(inifile, LibCommon.TempFolder + Path.GetFileName(inifile),true);
-                File.Copy(imageFilePath, LibCommon.TempFolder + Path.GetFileNameWithoutExtension(inifile) + ".zip");
+                File.Copy(imageFilePath, LibCommon.TempFolder + Path.GetFileNameWithoutExtension(inifile) + LibCommon.ZipExtension);
                 success = true;
             }
 
@@ -375,7 +375,7 @@ namespace PDLayer.LibManage.ScanProvider
                         string name = Path.GetFileNameWithoutExtension(namelist[0]);
                         string extension1 = Path.GetExtension(namelist[0]);
                         string extension2 = Path.GetExtension(namelist[1]);
-                        if ((extension1 == ".zip" && extension2 == ".ini") || (extension2 == ".zip" && extension1 == ".ini"))
+                        if ((extension1 == LibCommon.ZipExtension && extension2 == LibCommon.IniExtension) || (extension2 == LibCommon.ZipExtension && extension1 == LibCommon.IniExtension))
                         {
                             imageRealName = name;
                         }
@@ -391,7 +391,7 @@ namespace PDLayer.LibManage.ScanProvider
                 imageRealName = inifile;
             }
 
-            string iniPath = Path.Combine(LibCommon.ScanFilePath, imageRealName+".ini");
+            string iniPath = Path.Combine(LibCommon.ScanFilePath, imageRealName+LibCommon.IniExtension);
             return File.Exists(iniPath);
         }
     }

@@ -96,7 +96,7 @@ namespace PDLayer.LibManage.ScanProvider
                 {
                     listImportFaild.Add(item);
                 }
-                string fileSameNameIni = Path.GetFileNameWithoutExtension(item)+".zip";
+                string fileSameNameIni = Path.GetFileNameWithoutExtension(item)+LibCommon.ZipExtension;
                 string ImportZip = Path.Combine(dirFullName, fileSameNameIni);
                 if (dic.ContainsKey(fileSameNameIni) && !File.Exists(ImportZip))
                 {
