@@ -56,15 +56,22 @@ namespace PDLayer.LibManage
         public static bool LoadConfigFile<T>(byte[] openFileData, ref T config)
         {
             KeySingleton keySingleton = KeySingleton.GetInstance();
-            config = FileConvert.ToObject<T>(GetJsonFile(openFileData));
-            if (config is ReceiverCard)
+            try
             {
-                foreach (var moduleInfo in (config as ReceiverCard).ConstData.CabinetConstructionInfo.ModuleInfos)
+                config = FileConvert.ToObject<T>(GetJsonFile(openFileData));
+                if (config is ReceiverCard)
                 {
-                    moduleInfo.FromModulePointInfoStr();
+                    foreach (var moduleInfo in (config as ReceiverCard).ConstData.CabinetConstructionInfo.ModuleInfos)
+                    {
+                        moduleInfo.FromModulePointInfoStr();
+                    }
                 }
+                return true;
             }
-            return true;
+            catch (Exception)
+            {
+                return false;
+            }
 
         }
         /// <summary>保存配置文件
@@ -142,8 +149,7 @@ namespace PDLayer.LibManage
                     {
                         if (fileinfo[i].FileSuffix == _screensuffix && fileinfo[i].FileName.Contains("screeninfo"))
                         {
-                            LoadConfigFile(fileinfo[i].FullPath, ref config);
-                            return true;
+                            return LoadConfigFile(fileinfo[i].FullPath, ref config);
                         }
                     }
                 }

@@ -68,9 +68,11 @@ namespace PDLayer.LibManage
             newlibrary.Vision = this.Vision;
             newlibrary.LibPath = this.LibPath;
             newlibrary.CabinetFilePath = this.CabinetFilePath;
+            newlibrary.CabinetFileByIdPath = this.CabinetFileByIdPath;
             newlibrary.ModuleFilePath = this.ModuleFilePath;
             newlibrary.ScreenFilePath = this.ScreenFilePath;
             newlibrary.CabinetXMLConfig = this.CabinetXMLConfig;
+            newlibrary.CabinetByIdXMLConfig = this.CabinetByIdXMLConfig;
             newlibrary.ModuleXMLConfig = this.ModuleXMLConfig;
             newlibrary.ScreenXMLConfig = this.ScreenXMLConfig;
             newlibrary.CabinetXMLName = this.CabinetXMLName;

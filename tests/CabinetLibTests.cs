@@ -104,8 +104,9 @@ namespace PDLayer.LibManage.Tests
             TestLib.SaveCabinet(cabinet);
             string id = TestLib.Id(cabinet);
             cabinet.ConstData.CabinetConstructionInfo.PropertySet.Model = "CAB-700";
+            (cabinet.Program.Version, cabinet.Program.MCUVersion) = (null, "9.9");
             Assert.True(CabinetLibProvider.EditLib(FileConvert.CabFileToCabinetLibInfo(cabinet), id, cabinet));
-            Assert.Equal("CAB-700", Index.Single().CabinetType);
+            Assert.Equal(("CAB-700", "9.9"), (Index.Single().CabinetType, Index.Single().MCUVersion));
 
             // An old name-keyed cabinet, edited, is filed under its id.
             var old = TestLib.Cabinet("OldName");
@@ -140,9 +141,11 @@ namespace PDLayer.LibManage.Tests
         {
             var cabinet = TestLib.Cabinet("Deleted");
             TestLib.SaveCabinet(cabinet);
+            string oldReport = Path.Combine(LibCommon.DefaultCabinetLibpath, TestLib.Id(cabinet) + ".pdf");
+            File.WriteAllText(oldReport, "report");
             Assert.True(CabinetLibProvider.DeleteLib(new List<string> { TestLib.Id(cabinet) }));
             Assert.Empty(Index);
-            Assert.False(File.Exists(ById(TestLib.Id(cabinet))));
+            Assert.False(File.Exists(ById(TestLib.Id(cabinet))) || File.Exists(oldReport));
             Assert.False(CabinetLibProvider.DeleteLib(new List<string> { "NotThere" }));
         }
 

@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using Common.Params;
 using Common.Public.Enums;
 using GalaSoft.MvvmLight.Messaging;
 using Nova.DMLayer.Object.ScanBoard;
+using PDLayer.LibManage.Models;
 using PDLayer.LibManage.Provider;
 using Xunit;
 
@@ -76,6 +78,15 @@ namespace PDLayer.LibManage.Tests
             Assert.Equal(("pack.ncp", "pack", "1.0", "2025-06-01", "R2", "Nova", "2"), (file.PackageFullName, file.PackageName, file.Version, file.PublishingTime, file.Issue, file.CompanyName, file.Note));
             Assert.Equal((2, 1), (file.FileNum, file.PublishingType));
             Assert.Equal(0, CabinetLibProvider.GetNcfFilesNum(ncp, false).PublishingType);
+
+            byte[] bare = TestLib.Zip(new Dictionary<string, byte[]> { { "manifest.json", Encoding.UTF8.GetBytes("{\"formatVersion\":2}") } });
+            file = CabinetLibProvider.GetNcfFilesNum("bare.ncp", bare, true);
+            Assert.Equal(("2", null, 0), (file.Note, file.Version, file.FileNum));
+            string barePath = TestLib.TempFile("bare.ncp");
+            File.WriteAllBytes(barePath, bare);
+            Assert.True(CabinetLibProvider.ImportNcf(barePath, true, out var cabinets, out string packName));
+            Assert.Empty(cabinets);
+            Assert.Null(packName);
         }
 
         [Fact]
@@ -102,6 +113,11 @@ namespace PDLayer.LibManage.Tests
             Assert.Single(Index);
             Assert.Empty(CabinetLibProvider.ImportCabinetFiles(sameName, false));
             Assert.Equal(2, Index.Count(c => c.CabinetName == "Imported"));
+
+            var noProgram = TestLib.Cabinet("NoProgram");
+            noProgram.Program = null;
+            var failing = new List<Tuple<string, byte[], byte[]>> { Tuple.Create("NoProgram.rcfgx2", Encoding.UTF8.GetBytes(FileConvert.ToJson(noProgram)), (byte[])null) };
+            Assert.Equal(new[] { "NoProgram.rcfgx2" }, CabinetLibProvider.ImportCabinetFiles(failing, true));
         }
 
         [Fact]
@@ -145,6 +161,15 @@ namespace PDLayer.LibManage.Tests
             File.WriteAllBytes(empty, TestLib.Zip(new Dictionary<string, byte[]>()));
             Assert.Equal(0, CabinetLibProvider.ImportNcfFiles("", empty, true, out sameName, out _, ref type, ref same));
             Assert.Equal(string.Empty, sameName.Single().Item1);
+
+            var broken = new Dictionary<string, byte[]>
+            {
+                { "manifest.json", Encoding.UTF8.GetBytes("{\"formatVersion\":2,\"cabinetPackage\":{\"files\":[{\"type\":\"cabinetConfig\",\"file\":\"Bad.zip\"}]}}") },
+                { "Bad.zip", TestLib.Zip(new Dictionary<string, byte[]> { { "Bad.rcfgx2", Encoding.UTF8.GetBytes("{broken") } }) },
+            };
+            var importParams = new CabinetImportParams();
+            Assert.Equal(0, CabinetLibProvider.ImportNcfFiles(broken, true, ref importParams, ref type, ref same));
+            Assert.Equal("Bad.rcfgx2", importParams.ListImportFiled.Single());
         }
 
         [Fact]
@@ -157,6 +182,18 @@ namespace PDLayer.LibManage.Tests
             Assert.True(File.Exists(Path.Combine(LibCommon.NcpTempFolder, "T1.rcfgx2")));
             Assert.Equal("T2", CabinetLibProvider.GetCabinet(Path.Combine(LibCommon.NcpTempFolder, "T2.rcfgx2")).ConstData.CabinetConstructionInfo.FilePropertySet.Name);
             Assert.Empty(Index);
+
+            string blocked = Path.Combine(LibCommon.NcpTempFolder, "T1.rcfgx2");
+            File.Delete(blocked);
+            Directory.CreateDirectory(blocked);
+            try
+            {
+                Assert.False(CabinetLibProvider.ImportNcf(ncp, true, out cabinets, out _));
+            }
+            finally
+            {
+                Directory.Delete(blocked);
+            }
         }
     }
 }

@@ -42,5 +42,14 @@ namespace PDLayer.LibManage.Tests
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
             }
         }
+
+        [Fact]
+        public void CopyToCopiesEveryPath()
+        {
+            var source = new LibraryInfo { CabinetFileByIdPath = "/by-id/", CabinetByIdXMLConfig = "/by-id/index.xml", ProgramFilePath = "/program/" };
+            var target = new LibraryInfo();
+            Assert.True(source.CopyTo(target));
+            Assert.Equal(("/by-id/", "/by-id/index.xml", "/program/"), (target.CabinetFileByIdPath, target.CabinetByIdXMLConfig, target.ProgramFilePath));
+        }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Text;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object.Module;
 using PDLayer.LibManage.Provider;
@@ -30,7 +31,7 @@ namespace PDLayer.LibManage.Tests
         }
 
         [Fact]
-        public void SaveLibNewOverwriteAndFromALibraryFile()
+        public void SaveLibNewOverwriteAndFromASourceFile()
         {
             var module = TestLib.Module("P10");
             Assert.True(ModuleLibProvider.SaveLib(module));
@@ -40,27 +41,32 @@ namespace PDLayer.LibManage.Tests
             Assert.True(ModuleLibProvider.SaveLib(module, true));
             Assert.Equal(128, ModuleLibProvider.MFileInfo.LibList.Single().Width);
 
-            Assert.True(ModuleLibProvider.SaveLib("P10", true));
-            Assert.Single(ModuleLibProvider.MFileInfo.LibList);
+            string source = TestLib.TempFile("Source.module2");
+            JsonFileOperation.SaveConfigFile(source, TestLib.Module("FromFile"));
+            Assert.True(ModuleLibProvider.SaveLib(source));
+            Assert.False(ModuleLibProvider.SaveLib(source));
+            Assert.True(ModuleLibProvider.SaveLib(source, true));
 
             var info = FileConvert.ModFileToModuleLibInfo(TestLib.Module("Generic"));
             Assert.True(ModuleLibProvider.SaveLib(info, TestLib.Module("Generic")));
             Assert.False(ModuleLibProvider.SaveLib(info, TestLib.Module("Generic")));
             Assert.True(ModuleLibProvider.SynLib(TestLib.Module("Generic")));
             Assert.True(File.Exists(Path.Combine(TestLib.ModuleFolder, "Generic_1.module2")));
-            Assert.Equal(new[] { "Generic", "Generic_1", "P10" }, TestLib.ModuleNames());
+            Assert.Equal(new[] { "FromFile", "Generic", "Generic_1", "P10" }, TestLib.ModuleNames());
             ModuleLibProvider.MFileInfo.LibList.Clear();
             ModuleLibProvider.LoadFileConfig();
-            Assert.Equal(new[] { "Generic", "Generic_1", "P10" }, TestLib.ModuleNames());
+            Assert.Equal(new[] { "FromFile", "Generic", "Generic_1", "P10" }, TestLib.ModuleNames());
         }
 
         [Fact]
         public void SaveLibAndReturnFailedSavesAsNumberedNamesOrOverwrites()
         {
             ModuleLibProvider.SaveLib(TestLib.Module("M"));
+            ModuleLibProvider.listname.Clear();
             var failed = ModuleLibProvider.SaveLibAndReturnFailed(new List<LEDModuleObject> { TestLib.Module("M"), TestLib.Module("M") }, false);
             Assert.Empty(failed);
             Assert.Equal(new[] { "M", "M_1", "M_2" }, TestLib.ModuleNames());
+            Assert.Equal(new[] { "M_1", "M_2" }, ModuleLibProvider.listname);
 
             var changed = TestLib.Module("M");
             changed.PixelRows = 16;
@@ -175,6 +181,17 @@ namespace PDLayer.LibManage.Tests
             Assert.True(ModuleLibProvider.ImportLib(TestLib.LctModuleFile(TestLib.Module("Unknown", chipCode: 999)), out files, out errors, out successes));
             Assert.Equal((0, 1, 0), (files.Count, errors, successes));
             Assert.Empty(TestLib.ModuleNames());
+
+            // Each module refused before the broken one counts too.
+            var irregular = TestLib.Module("Irregular");
+            irregular.IregularCaculate = true;
+            byte[] json = Encoding.UTF8.GetBytes(FileConvert.ToJson(irregular));
+            var entries = Enumerable.Range(1, 9).ToDictionary(i => "I" + i + ".module2", i => json);
+            entries.Add("Bad.module2", Encoding.UTF8.GetBytes("{broken"));
+            string mixed = TestLib.TempFile("mixed.modules");
+            File.WriteAllBytes(mixed, TestLib.Zip(entries));
+            Assert.False(ModuleLibProvider.ImportLib(mixed, out files, out errors, out successes));
+            Assert.Equal(Directory.GetFiles(LibCommon.TempFolder).TakeWhile(f => !f.EndsWith("Bad.module2")).Count() + 1, errors);
         }
 
         [Fact]
@@ -207,6 +224,11 @@ namespace PDLayer.LibManage.Tests
             string lct = TestLib.LctModuleFile(TestLib.Module("B2"));
             Assert.Equal(1, ModuleLibProvider.ImportLib("B2.module", File.ReadAllBytes(lct), out same, out errors));
             Assert.Equal(new[] { "B1", "B2" }, TestLib.ModuleNames());
+
+            Assert.Equal(0, ModuleLibProvider.ImportLib("broken.modules", new byte[] { 1, 2, 3 }, out same, out errors));
+            Assert.Equal(1, errors);
+            Assert.Equal(0, ModuleLibProvider.ImportLib("broken.module", new byte[] { 1, 2, 3 }, out same, out errors));
+            Assert.Equal(1, errors);
         }
 
         [Fact]

@@ -124,6 +124,8 @@ namespace PDLayer.LibManage.Tests
             Assert.Equal(3840, again.Width);
             Assert.Contains("layout.bin", ZipUtils.DecompressionData(File.ReadAllBytes(screen)).Keys);
             Assert.False(JsonFileOperation.LoadScreenConfigFile(TestLib.TempFile("missing.cdscr"), ref again));
+            File.WriteAllBytes(screen, TestLib.Zip(new Dictionary<string, byte[]> { { "screeninfo.json", Encoding.UTF8.GetBytes("{broken") } }));
+            Assert.False(JsonFileOperation.LoadScreenConfigFile(screen, ref again));
         }
 
         [Fact]

@@ -52,14 +52,16 @@ namespace PDLayer.LibManage.Tests
         [Fact]
         public void VersionRulesOfTheIni()
         {
-            string Version(string version, string dataVersion, string type = "A8s")
+            string Version(string version, string dataVersion, string type = "A8s", string file = "x.ini")
             {
-                string ini = TestLib.TempFile("x.ini");
+                string ini = TestLib.TempFile(file);
                 File.WriteAllBytes(ini, TestLib.ProgramIni(type, dataVersion, version));
                 return IniOperation.GetIniInfo(ini).data.dataVersion;
             }
             Assert.Equal("4.6.0.7", Version("V1.0.0", "V4.6.0.007_beta"));
             Assert.Equal("4.6.a.ff", Version("V2.0.0", "V4.6.10.255"));
+            Assert.Equal("1.2.3", Version("V2.0.0", "V1.2.3"));
+            Assert.Equal("4.6.0.1", Version("V1.0.0", "V1.2.3", file: "A8s_V4.6.0.1.ini"));
 
             string ca50 = TestLib.TempFile("ca.ini");
             File.WriteAllBytes(ca50, TestLib.ProgramIni("CA50"));
@@ -79,6 +81,10 @@ namespace PDLayer.LibManage.Tests
             Assert.Equal("Img", realName);
             Assert.False(operation.Improt(new[] { image }, out message, canExsit: false));
             Assert.NotEmpty(message);
+            string extra = TestLib.TempFile("Extra.image");
+            File.WriteAllBytes(extra, TestLib.Zip(new Dictionary<string, byte[]> { { "Img.ini", TestLib.ProgramIni() }, { "Img.zip", TestLib.ProgramZip() }, { "readme.txt", new byte[] { 1 } } }));
+            Assert.True(operation.JudgeImportFile(extra, out realName));
+            Assert.Equal("Img", realName);
 
             Assert.False(operation.Improt(new[] { TestLib.Image("Half", withZip: false) }, out message));
             Assert.Contains("1", message);

@@ -26,7 +26,7 @@ namespace PDLayer.LibManage.FileOperation
 
                 lock (_objLock)
                 {
-                    _messageCenter = new UpdateNotificationCenter();
+                    _messageCenter = _messageCenter ?? new UpdateNotificationCenter();
                     return _messageCenter;
                 }
             }

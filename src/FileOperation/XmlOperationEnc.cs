@@ -49,6 +49,8 @@ namespace PDLayer.LibManage.FileOperation
                 xmlReader = XmlReader.Create(sr);
                 if (!formatter.CanDeserialize(xmlReader))
                 {
+                    sr.Close();
+                    xmlReader.Close();
                     return false;
                 }
                 config = (T)formatter.Deserialize(xmlReader);

@@ -446,7 +446,7 @@ namespace PDLayer.LibManage.Provider
                     {
                         File.Delete(item);
                     }
-                    allFiles = System.IO.Directory.GetFiles(LibCommon.DefaultCabinetLibpath, file + "file.*", SearchOption.TopDirectoryOnly);
+                    allFiles = System.IO.Directory.GetFiles(LibCommon.DefaultCabinetLibpath, file + ".*", SearchOption.TopDirectoryOnly);
                     foreach (var item in allFiles)
                     {
                         File.Delete(item);
@@ -543,6 +543,7 @@ namespace PDLayer.LibManage.Provider
                 catch (Exception ex)
                 {
                     Common.Log.LogHelper.WriteLog("CabinetLibProvider.ImportCabinetFiles", ex, Common.Log.ErrLevel.Error, Common.Log.PathEnum.System);
+                    tempListData.Add(pair.Item1);
                 }
             }
             return tempListData;
@@ -626,10 +627,10 @@ namespace PDLayer.LibManage.Provider
             var fileInfo = FileConvert.CabFileToCabinetLibInfo(cabinetObject);
             string res = string.Empty;
             SetCabFileState(cabinetObject, out res);          
-           fileInfo.NewState = cabinetObject.ConstData.CabinetConstructionInfo.FilePropertySet.NewState; 
-           fileInfo.StateInfo = res;
             if (fileInfo != null)
             {
+           fileInfo.NewState = cabinetObject.ConstData.CabinetConstructionInfo.FilePropertySet.NewState; 
+           fileInfo.StateInfo = res;
                 
                 cabinetObject.ConstData.CabinetConstructionInfo.FilePropertySet.Name = fileInfo.CabinetName;
                 ChangeProgramFilePath(cabinetObject);
@@ -688,10 +689,10 @@ namespace PDLayer.LibManage.Provider
                     if (root != null)
                     {
                         cabinetLibFile.Note=root.formatVersion.ToString();
-                        cabinetLibFile.Version= root.cabinetPackage.description.version;
-                        cabinetLibFile.PublishingTime = root.cabinetPackage.description.date;
-                        cabinetLibFile.Issue = root.cabinetPackage.description.issue;
-                        cabinetLibFile.CompanyName = root.cabinetPackage.description.organization;
+                        cabinetLibFile.Version= root.cabinetPackage?.description?.version;
+                        cabinetLibFile.PublishingTime = root.cabinetPackage?.description?.date;
+                        cabinetLibFile.Issue = root.cabinetPackage?.description?.issue;
+                        cabinetLibFile.CompanyName = root.cabinetPackage?.description?.organization;
                     }
                     cabinetLibFile.PublishingType = isNcp ? 1 : 0;//是否ncp发布包
                 }
@@ -826,7 +827,11 @@ namespace PDLayer.LibManage.Provider
                                 (x.Contains(tempName) || x.Contains(guid)) && Path.GetExtension(x) != LibCommon.CabinetExtension && Path.GetExtension(x) != LibCommon.BinExtension)) ?? string.Empty;
                             //自动导入箱体对象
                             ReceiverCard card = null;
-                            GetCabinetObject(cabinetFile.Value, ref card);
+                            if (!GetCabinetObject(cabinetFile.Value, ref card) || card == null)
+                            {
+                                importParams.ListImportFiled.Add(filename);
+                                continue;
+                            }
                             if (Common.Model.GlobalParams.ImportFromOther)
                             {
                                 card.ConstData.CabinetConstructionInfo.Width = (int)card.VarData.Width;
@@ -921,7 +926,7 @@ namespace PDLayer.LibManage.Provider
             if (dic.ContainsKey(manifest))
             {
                 NcfPackageUtils.NcfPackageRoot root = JsonUtils.ToObject<NcfPackageUtils.NcfPackageRoot>(System.Text.Encoding.UTF8.GetString(dic[manifest]));
-                packName = root.cabinetPackage.description.packName;
+                packName = root?.cabinetPackage?.description?.packName;
 
                 if (root != null && root.cabinetPackage != null && root.cabinetPackage.files != null)
                 {
@@ -979,14 +984,15 @@ namespace PDLayer.LibManage.Provider
             #region 3. 自动导入箱体文件，库里没有的箱体文件导入
             if (dicNoSameName.Count > 0)
             {
-                ImportNCFCabinetFiles(dicSameName, true);
+                res = ImportNCFCabinetFiles(dicSameName, true);
             }
             #endregion 自动导入箱体文件
             return res;
         }
 
-        public static void ImportNCFCabinetFiles(Dictionary<string, byte[]> dicSameName, bool overWriteOrSaveAs)
+        public static bool ImportNCFCabinetFiles(Dictionary<string, byte[]> dicSameName, bool overWriteOrSaveAs)
         {
+            bool result = true;
             foreach (var pair in dicSameName)
             {
                 string cabinetName = pair.Key;
@@ -999,10 +1005,13 @@ namespace PDLayer.LibManage.Provider
                         File.WriteAllBytes(destinationFile, data);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Common.Log.LogHelper.WriteLog("CabinetLibProvider.ImportNCFCabinetFiles", ex, Common.Log.ErrLevel.Error, Common.Log.PathEnum.System);
+                    result = false;
                 }
             }
+            return result;
         }
 
         /// <summary>
@@ -1278,7 +1287,7 @@ namespace PDLayer.LibManage.Provider
                     }
                     cabinet.ProgramName = receiverCard.Program.ProgramName;
                     cabinet.FileID = FileIdHelper.ToHexStrFromByte(receiverCard.CabinetConfigGuid);
-                    cabinet.Version = receiverCard.Program.Version.TrimStart(new char[] { 'V', 'v' });
+                    cabinet.Version = receiverCard.Program.Version?.TrimStart(new char[] { 'V', 'v' });
                     cabinet.Manufacturer = receiverCard.ConstData.FactoryInfo.Manufacture;
                     cabinet.MCUNote = receiverCard.Program.MCUNote;
                     cabinet.MCUVersion = receiverCard.Program.MCUVersion;
@@ -1287,8 +1296,9 @@ namespace PDLayer.LibManage.Provider
                     return true;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Common.Log.LogHelper.WriteLog("CabinetLibProvider.UpdateReceiveCardType", ex, Common.Log.ErrLevel.Error, Common.Log.PathEnum.System);
             }
             return false;
         }

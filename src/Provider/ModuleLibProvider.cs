@@ -312,7 +312,7 @@ namespace PDLayer.LibManage.Provider
                 LEDModuleObject led = new LEDModuleObject();
                 if (!JsonFileOperation.LoadConfigFile<LEDModuleObject>(fileInformation[i].FullPath, ref led))
                 {
-                    numErr = 1;
+                    numErr++;
                     return false;
                 }
                 if (led.IregularCaculate && !ConstValue.Instance.IsIrRegularCabinet)
@@ -559,6 +559,7 @@ namespace PDLayer.LibManage.Provider
                     LEDModuleObject libFile = new LEDModuleObject();
                     if (!ModuleXml.DeserializeXml(buffer, ref libFile))
                     {
+                        numError++;
                         continue;
                     }
 
@@ -606,6 +607,7 @@ namespace PDLayer.LibManage.Provider
                 //解压缩失败 或者文件类型不是.module
                 if (!ZipOpreration.DecompressFileBytes(buffer, filePath, LibCommon.TempFolder, null))
                 {
+                    numError++;
                     return rst;
                 }
                 string[] tempFiles = Directory.GetFiles(LibCommon.TempFolder);
@@ -752,7 +754,6 @@ namespace PDLayer.LibManage.Provider
 
                         i++;
                     }
-                    listname.Add(tmpItem.Name);
                 }
                 bool result = SaveLib(tmpItem, OverWriteOrSaveAs);
                 if (!result)
@@ -907,7 +908,7 @@ namespace PDLayer.LibManage.Provider
         public static bool SaveLib(string fileSrcPath, bool OverWriteOrSaveAs = false)
         {
             LEDModuleObject led = null;
-            bool flag = GetLEDModuleInfo(fileSrcPath, ref led);
+            bool flag = JsonFileOperation.LoadConfigFile<LEDModuleObject>(fileSrcPath, ref led);
             if (flag)
             {
                 return SaveLib(led, OverWriteOrSaveAs);

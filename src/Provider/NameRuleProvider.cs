@@ -184,7 +184,10 @@ namespace PDLayer.LibManage.Provider
                 }
                 string filePath = Path.Combine(LibCommon.NCP_NAMERULE_PATH, detail.Id + ".ncpr");
                 File.WriteAllText(filePath, JsonConvert.SerializeObject(detail));
-                NcpNameRules.Add(detail);
+                lock (_globalReadLock)
+                {
+                    NcpNameRules.Add(detail);
+                }
                 SaveAndReload();
             }
             catch (Exception ex)
@@ -215,7 +218,10 @@ namespace PDLayer.LibManage.Provider
                     }
                     string filePath = Path.Combine(LibCommon.NCP_NAMERULE_PATH, detail.Id + ".ncpr");
                     File.Delete(filePath);
-                    NcpNameRules.Remove(detail);
+                    lock (_globalReadLock)
+                    {
+                        NcpNameRules.Remove(detail);
+                    }
                     SaveAndReload();
                 }
                 catch (Exception ex)

@@ -203,8 +203,9 @@ namespace PDLayer.LibManage.ScanProvider
                 }
                 return lib;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogHelper.WriteLog("PDLayer.LibManage.ScanProvider.FileOperation.InitScanFileInfo", ex.Message + Environment.NewLine + ex.StackTrace, ErrLevel.Debug);
                 return null;
             }
         }

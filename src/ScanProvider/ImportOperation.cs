@@ -368,6 +368,7 @@ namespace PDLayer.LibManage.ScanProvider
             {
                 byte[] imageBytes = File.ReadAllBytes(file);
                 List<string> namelist = ZipUtils.DecompressionData(imageBytes).Keys.ToList();
+                namelist = namelist.FindAll(c => Path.GetExtension(c) == LibCommon.IniExtension || Path.GetExtension(c) == LibCommon.ZipExtension);
                 if (namelist.Count == 2)
                 {
                     if (Path.GetFileNameWithoutExtension(namelist[0]) == Path.GetFileNameWithoutExtension(namelist[1]))

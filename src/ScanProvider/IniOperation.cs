@@ -59,7 +59,7 @@ namespace PDLayer.LibManage.ScanProvider
                     }
                     retVersion = retVersion.Substring(0, retVersion.Length - 1); //去掉最后一个小数点
                 }
-                return true;
+                return !string.IsNullOrEmpty(retVersion);
             }
             catch
             {
@@ -110,7 +110,7 @@ namespace PDLayer.LibManage.ScanProvider
                     retVersion = retVersion.Substring(0, retVersion.Length - 1); //去掉最后一个小数点
                 }
 
-                return retVersion;
+                return string.IsNullOrEmpty(retVersion) ? verStr : retVersion;
             }
             catch
             {
