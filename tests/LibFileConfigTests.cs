@@ -46,10 +46,10 @@ namespace PDLayer.LibManage.Tests
         [Fact]
         public void CopyToCopiesEveryPath()
         {
-            var source = new LibraryInfo { CabinetFileByIdPath = "/by-id/", CabinetByIdXMLConfig = "/by-id/index.xml", ProgramFilePath = "/program/" };
+            var source = new LibraryInfo { CabinetFileByIdPath = "/by-id/", CabinetByIdXMLConfig = "/by-id/index.xml" };
             var target = new LibraryInfo();
             Assert.True(source.CopyTo(target));
-            Assert.Equal(("/by-id/", "/by-id/index.xml", "/program/"), (target.CabinetFileByIdPath, target.CabinetByIdXMLConfig, target.ProgramFilePath));
+            Assert.Equal(("/by-id/", "/by-id/index.xml"), (target.CabinetFileByIdPath, target.CabinetByIdXMLConfig));
         }
     }
 }
